@@ -12,6 +12,7 @@ public class DebugPanelScript : MonoBehaviour
 
     private void Awake()
     {
+        DontDestroyOnLoad(gameObject);
         if (Debug.isDebugBuild)
         {
             new MyLogger();

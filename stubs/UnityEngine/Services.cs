@@ -52,7 +52,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static readonly Logger logger = new Logger(new ConsoleLogHandler());
+        internal static readonly ILogHandler consoleHandler = new ConsoleLogHandler();
+        public static readonly Logger logger = new Logger(consoleHandler);
         /// <summary>The host's switch for a debug build.</summary>
         public static bool isDebugBuild { get; set; }
         /// <summary>The host's switch for console output.</summary>
@@ -75,6 +76,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+        internal static void ClearLogListeners() { logMessageReceived = null; }
         internal static void Raise(string text, string stack, LogType type) { logMessageReceived?.Invoke(text, stack, type); }
     }
 

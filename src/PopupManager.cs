@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows queued popups one at a time, each from the prefab of its type, under this object.
+/// </summary>
+public class PopupManager : MonoBehaviour
+{
+    [Serializable]
+    public class PopupPrefab
+    {
+        public POPUP_TYPE type;
+        public GameObject prefab;
+    }
+
+    public static PopupManager instance;
+
+    [SerializeField]
+    private List<PopupPrefab> prefabs = new List<PopupPrefab>();
+
+    private readonly Queue<PopupView> queue = new Queue<PopupView>();
+    private GameObject current;
+
+    private void Awake()
+    {
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+        Messenger<PopupView>.AddListener(POPUP_EVENT.ADD_POPUP_TO_QUEUE, AddToQueue, gameObject);
+        // Server messages whose data is a popup view open that popup.
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    private void AddToQueue(PopupView view)
+    {
+        queue.Enqueue(view);
+        if (current == null)
+        {
+            ShowNext();
+        }
+    }
+
+    private void ShowNext()
+    {
+        current = null;
+        while (current == null && queue.Count > 0)
+        {
+            PopupView view = queue.Dequeue();
+            PopupPrefab entry = prefabs.Find(p => p.type == view.GetPopupType());
+            if (entry == null)
+            {
+                Debug.LogError("PopupManager >> no prefab for " + view.GetPopupType());
+                continue;
+            }
+            current = Instantiate(entry.prefab, transform);
+            current.GetComponent<IPopup>().Init(view);
+        }
+    }
+
+    /// <summary>
+    /// Closes the current popup and shows the next one in the queue.
+    /// </summary>
+    public void DestroyPopup()
+    {
+        if (current != null)
+        {
+            Destroy(current);
+        }
+        ShowNext();
+    }
+
+    /// <summary>
+    /// The back key: closes the current popup, or tells the screen when none is open.
+    /// </summary>
+    public void BackAction()
+    {
+        if (current != null)
+        {
+            DestroyPopup();
+        }
+        else
+        {
+            Messenger.Broadcast(POPUP_EVENT.ON_BACK_BUTTON_PRESSED);
+        }
+    }
+}
