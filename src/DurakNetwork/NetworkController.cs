@@ -1,15 +1,195 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace DurakNetwork
 {
     /// <summary>
-    /// The connection to the game's server (being written).
+    /// The connection to the game's server: one JSON object a line, {"command": N, "data": ...}.
+    /// A background thread only reads lines into a queue; Update turns each into the data type of
+    /// the listeners of its command's enum member and broadcasts it, and broadcasts
+    /// CONNECTION_EVENT.CONNECTION_CLOSED once when the link drops.
     /// </summary>
     public class NetworkController : MonoBehaviour
     {
+        public static NetworkController Instance { get; private set; }
+
+        private static Dictionary<int, Enum> commands;
+        private static readonly MethodInfo broadcastAs = typeof(NetworkController).GetMethod("BroadcastAs", BindingFlags.NonPublic | BindingFlags.Static);
+
+        private readonly ConcurrentQueue<string> incoming = new ConcurrentQueue<string>();
+        private readonly object writeLock = new object();
+        private TcpClient client;
+        private StreamWriter writer;
+        private volatile bool linkLost;
+        private bool closedBroadcast;
+
+        private void Awake()
+        {
+            Instance = this;
+            DontDestroyOnLoad(gameObject);
+            Connect(DataScript.GetString(DataScript.Keys.IP));
+        }
+
+        private void Connect(string address)
+        {
+            try
+            {
+                int colon = address.LastIndexOf(':');
+                client = new TcpClient();
+                client.Connect(address.Substring(0, colon), int.Parse(address.Substring(colon + 1)));
+                writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+                StreamReader reader = new StreamReader(client.GetStream(), new UTF8Encoding(false));
+                new Thread(() => ReadLoop(reader)) { IsBackground = true, Name = "NetworkController reader" }.Start();
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("NetworkController >> cannot connect to '" + address + "': " + e.Message);
+                linkLost = true;
+            }
+        }
+
+        private void ReadLoop(StreamReader reader)
+        {
+            try
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    incoming.Enqueue(line);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            linkLost = true;
+        }
+
         public static void Send(Enum command, object data = null)
         {
+            NetworkController net = Instance;
+            if (net == null || net.writer == null || net.linkLost)
+            {
+                Debug.LogWarning("NetworkController >> not connected, " + command.GetEvent() + " not sent");
+                return;
+            }
+            string line = "{\"command\":" + Convert.ToInt32(command) + (data == null ? "" : ",\"data\":" + JsonHelper.ToJson(data)) + "}";
+            try
+            {
+                lock (net.writeLock)
+                {
+                    net.writer.WriteLine(line);
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("NetworkController >> send failed: " + e.Message);
+                net.linkLost = true;
+            }
+        }
+
+        private void Update()
+        {
+            string line;
+            while (incoming.TryDequeue(out line))
+            {
+                try
+                {
+                    Dispatch(line);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+                }
+            }
+            if (linkLost && !closedBroadcast)
+            {
+                closedBroadcast = true;
+                Messenger.Broadcast(CONNECTION_EVENT.CONNECTION_CLOSED);
+            }
+        }
+
+        private void Dispatch(string line)
+        {
+            JObject packet = JObject.Parse(line);
+            int number = packet.Value<int>("command");
+            JToken data = packet["data"];
+            string json = data == null || data.Type == JTokenType.Null ? null : data.ToString(Formatting.None);
+
+            Enum member;
+            if (!Commands().TryGetValue(number, out member))
+            {
+                Debug.LogWarning("NetworkController >> unknown command " + number);
+                return;
+            }
+            string key = member.GetEvent();
+            HashSet<Type> done = new HashSet<Type>();
+            foreach (Delegate listener in MessengerInternal.Listeners(key))
+            {
+                Type type = listener.GetType();
+                if (listener is Callback)
+                {
+                    if (done.Add(typeof(void)))
+                    {
+                        Messenger.Broadcast(key);
+                    }
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Callback<>))
+                {
+                    Type argument = type.GetGenericArguments()[0];
+                    if (done.Add(argument))
+                    {
+                        broadcastAs.MakeGenericMethod(argument).Invoke(null, new object[] { key, json });
+                    }
+                }
+            }
+        }
+
+        private static void BroadcastAs<T>(string key, string json)
+        {
+            Messenger<T>.Broadcast(key, JsonHelper.ToObject<T>(json));
+        }
+
+        /// <summary>Every member of the game's *_COMMAND enums by its value (their ranges do not overlap).</summary>
+        private static Dictionary<int, Enum> Commands()
+        {
+            if (commands == null)
+            {
+                Dictionary<int, Enum> map = new Dictionary<int, Enum>();
+                foreach (Type type in typeof(NetworkController).Assembly.GetTypes())
+                {
+                    if (!type.IsEnum || !type.Name.EndsWith("_COMMAND"))
+                    {
+                        continue;
+                    }
+                    foreach (object value in Enum.GetValues(type))
+                    {
+                        map.TryAdd(Convert.ToInt32(value), (Enum)value);
+                    }
+                }
+                commands = map;
+            }
+            return commands;
+        }
+
+        private void OnDestroy()
+        {
+            if (Instance == this)
+            {
+                Instance = null;
+            }
+            if (client != null)
+            {
+                client.Close();
+            }
         }
     }
 }
