@@ -171,7 +171,7 @@ public static class Host
                 StringBuilder sb = new StringBuilder();
                 foreach (var r in server.Received)
                 {
-                    sb.Append(ParseEnum(r.Key.ToString())).Append(' ').Append(r.Value).Append('\n');
+                    sb.Append(ParseEnum(r.command.ToString())).Append(' ').Append(r.data).Append('\n');
                 }
                 return sb.ToString();
             default:

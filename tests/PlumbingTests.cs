@@ -94,7 +94,7 @@ public class PlumbingTests
         DataScript.LobbyLoaded();
         UsersBuffer.SendStatUserAction(STAT_ACTION.SCENE_LOADED);
         Assert.True(EngineHost.RunUntil(() => Host.server.Received.Count == 2));
-        Assert.Equal((int)USER_COMMAND.FIRST_ENTER_LOBBY, Host.server.Received[0].Key);
+        Assert.Equal((int)USER_COMMAND.FIRST_ENTER_LOBBY, Host.server.Received[0].command);
         Host.Run("send USER_COMMAND.USER_BANNED {\"banned\":false}");
     }
 

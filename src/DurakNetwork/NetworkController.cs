@@ -22,6 +22,9 @@ namespace DurakNetwork
     {
         public static NetworkController Instance { get; private set; }
 
+        /// <summary>How many server messages Update has handled, for a host that waits on one.</summary>
+        public static int messagesHandled;
+
         private static Dictionary<int, Enum> commands;
         private static readonly MethodInfo broadcastAs = typeof(NetworkController).GetMethod("BroadcastAs", BindingFlags.NonPublic | BindingFlags.Static);
 
@@ -103,12 +106,13 @@ namespace DurakNetwork
             {
                 try
                 {
-                    Dispatch(line);
+                    DispatchLine(line);
                 }
                 catch (Exception e)
                 {
                     Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
                 }
+                messagesHandled++;
             }
             if (linkLost && !closedBroadcast)
             {
@@ -117,7 +121,7 @@ namespace DurakNetwork
             }
         }
 
-        private void Dispatch(string line)
+        private void DispatchLine(string line)
         {
             JObject packet = JObject.Parse(line);
             int number = packet.Value<int>("command");
@@ -130,7 +134,15 @@ namespace DurakNetwork
                 Debug.LogWarning("NetworkController >> unknown command " + number);
                 return;
             }
-            string key = member.GetEvent();
+            Dispatch(member.GetEvent(), json);
+        }
+
+        /// <summary>
+        /// Broadcasts the JSON data under the key to each of its listeners, as the data type the
+        /// listener takes.
+        /// </summary>
+        public static void Dispatch(string key, string json)
+        {
             HashSet<Type> done = new HashSet<Type>();
             foreach (Delegate listener in MessengerInternal.Listeners(key))
             {
