@@ -46,9 +46,9 @@ public class NetworkTests : IDisposable
         server.Send((int)USER_COMMAND.LOGIN_SUCCESS, null);
         new GameObject("Network").AddComponent<NetworkController>();
         server.Send((int)USER_COMMAND.USER_BANNED, "{\"banned\":true}");
-        server.Send((int)USER_COMMAND.GET_ID, "42");
+        server.Send((int)USER_COMMAND.GET_ID, "43");
 
-        Assert.True(EngineHost.RunUntil(() => DataScript.userId == 42));
+        Assert.True(EngineHost.RunUntil(() => DataScript.userId == 43));
         Assert.Equal(1, logins);
         Assert.True(banned.banned);
         Assert.True(DataScript.IsUserBanned);

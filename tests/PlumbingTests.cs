@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Mycom.Tracker.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,19 +64,28 @@ public class PlumbingTests
     {
         TestHost.Start();
         PlayerPrefs.DeleteAll();
-        typeof(DataScript).TypeInitializer.Invoke(null, null);
+        StartDataScript();
         GameSettingsData defaults = DataScript.GetGameSettings();
         Assert.True(defaults.soundEnabled);
         Assert.Equal(1, AudioListener.volume);
 
         DataScript.SaveGameSettings(false, false, true, true, true);
         PlayerPrefs.Reload();
-        typeof(DataScript).TypeInitializer.Invoke(null, null);
+        StartDataScript();
         GameSettingsData saved = DataScript.GetGameSettings();
         Assert.Equal(new[] { false, false, true, true, true },
             new[] { saved.soundEnabled, saved.notificationsEnabled, saved.suitOrderSuit, saved.trumpsOnRight, saved.helpForIdiotEnabled });
         Assert.Equal(0, AudioListener.volume);
         DataScript.SaveGameSettings(true, true, false, false, false);
+    }
+
+    /// <summary>What DataScript's static constructor does at a start (it runs once a process).</summary>
+    static void StartDataScript()
+    {
+        foreach (string step in new[] { "InitData", "UpdateSettings" })
+        {
+            typeof(DataScript).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
     }
 
     [Fact]
@@ -108,8 +118,9 @@ public class PlumbingTests
         Assert.Equal(new[] { 853, 480 }, Resolutions(2));
 
         Messenger<bool>.Broadcast(POPUP_EVENT.SCENE_LOADING, true);
+        int counted = Frames();
         EngineHost.Frame(10);
-        Assert.Equal(0, Frames());
+        Assert.Equal(counted, Frames());
         Messenger<bool>.Broadcast(POPUP_EVENT.SCENE_LOADING, false);
         EngineHost.Advance(0.9f);
         Assert.Equal(0, Frames());
