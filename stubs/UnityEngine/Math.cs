@@ -102,7 +102,7 @@ namespace UnityEngine
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
         }
-        static float Wrap(float a) { a %= 360f; if (a < 0) a += 360f; if (a > 359.9995f) a = 0; return a; }
+        static float Wrap(float a) { a %= 360f; if (a < 0) a += 360f; if (a > 359.9995f) a = 0; return a + 0f; }
 
         public static float Dot(Quaternion a, Quaternion b) { return Num.Quaternion.Dot(a.Q, b.Q); }
         public static float Angle(Quaternion a, Quaternion b)
