@@ -28,7 +28,7 @@ public class LowBalancePopupItemScript : MonoBehaviour
         var spriteComponent = currencyImage.gameObject.AddComponent<ComponentSpriteScript>();
         SpritesManager.Instance.GetSprite(response.currencyItemUrl, spriteComponent);
 
-        if (response.shopType == SHOP_TYPE.COINS)
+        if (response.shopType == SHOP_TYPE.GOLD)
         {
             pileImage.sprite = goldPile;
         }
@@ -75,7 +75,7 @@ public class LowBalancePopupItemScript : MonoBehaviour
         var spriteComponent = currencyImage.gameObject.AddComponent<ComponentSpriteScript>();
         SpritesManager.Instance.GetSprite(response.currencyItemUrl, spriteComponent);
 
-        if (response.shopType == SHOP_TYPE.COINS)
+        if (response.shopType == SHOP_TYPE.GOLD)
         {
             pileImage.sprite = goldPile;
         }

@@ -27,14 +27,14 @@ public class LowBalancePopupScript : Popup<LowBalanceView>
 
     /// <summary>
     /// Previous items are cleared first so that initializing the same popup again does not stack
-    /// offers. The header text changes only for COINS; other types keep the prefab text.
+    /// offers. The header text changes only for GOLD; other types keep the prefab text.
     /// </summary>
     protected override void InitItems(LowBalanceView view)
     {
         ClearContainer();
         InitCloseButton();
 
-        if (view.popupType == SHOP_TYPE.COINS)
+        if (view.popupType == SHOP_TYPE.GOLD)
         {
             headerText.text = "НЕДОСТАТОЧНО ЗОЛОТА";
         }
