@@ -73,7 +73,7 @@ public class LowBalanceTests
         Assert.Equal(purchases + 1, Store.purchases.Count);
         Assert.Equal(new[] { (int)USER_COMMAND.USER_STAT_ACTION, (int)LOBBY_COMMAND.GET_LOBBY_DATA },
             Host.server.Received.Skip(2).Select(r => r.command));
-        Assert.Contains("" + (int)STAT_ACTION.TRY_BUY_GOLD, Host.server.Received[2].data);
+        Assert.Contains("\"action\":" + (int)STAT_ACTION.TRY_BUY_GOLD, Host.server.Received[2].data);
         Assert.Null(EngineHost.Find(Popup));
     }
 

@@ -37,7 +37,7 @@ namespace Billing
         public static StoreProduct WithID(string id)
         {
             StoreProduct product;
-            return id != null && products.TryGetValue(id, out product) ? product : null;
+            return products.TryGetValue(id, out product) ? product : null;
         }
 
         /// <summary>Starts a purchase; the store answers at once that it failed, unpaid.</summary>
