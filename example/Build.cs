@@ -27,8 +27,9 @@ public static class Build
     /// <summary>A prefab: built like a root, then kept out of the scene for Instantiate.</summary>
     public static GameObject Prefab(GameObject root)
     {
+        EngineHost.MakePrefab(root);
         root.SetActive(true);
-        return EngineHost.MakePrefab(root);
+        return root;
     }
 
     public static GameObject Go(string name, GameObject parent, float height = 100)
