@@ -28,6 +28,8 @@ public class PopupManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         Messenger<PopupView>.AddListener(POPUP_EVENT.ADD_POPUP_TO_QUEUE, AddToQueue, gameObject);
         // Server messages whose data is a popup view open that popup.
+        Messenger<LoginFailPopupView>.AddListener(LOGIN_COMMAND.LOGIN_FAIL, v => v.addToQueue(), gameObject);
+        Messenger<SingleDialogResponse>.AddListener(MESSAGES_COMMAND.CONV_MESSAGES, v => v.addToQueue(), gameObject);
     }
 
     private void OnDestroy()
