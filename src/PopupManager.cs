@@ -29,6 +29,8 @@ public class PopupManager : MonoBehaviour
         Messenger<PopupView>.AddListener(POPUP_EVENT.ADD_POPUP_TO_QUEUE, AddToQueue, gameObject);
         // Server messages whose data is a popup view open that popup.
         Messenger<LowBalanceView>.AddListener(SHOP_COMMAND.LOW_BALANCE, v => v.addToQueue(), gameObject);
+        Messenger<LoginFailPopupView>.AddListener(LOGIN_COMMAND.LOGIN_FAIL, v => v.addToQueue(), gameObject);
+        Messenger<SingleDialogResponse>.AddListener(MESSAGES_COMMAND.CONV_MESSAGES, v => v.addToQueue(), gameObject);
     }
 
     private void OnDestroy()
