@@ -7,6 +7,7 @@ public static partial class Scenes
 {
     public static void LOBBY()
     {
+        Advice.Banners();
     }
 }
 

@@ -12,6 +12,7 @@ public class TipsManagerScipt : MonoBehaviour {
     private Dictionary<string, TipsInfo> Advices;
     private static Sprite last;
     private Queue<string> AdviceQueue;
+    private int bundlesLeft;
 
     private class TipsInfo {
         public int time;
@@ -60,13 +61,14 @@ public class TipsManagerScipt : MonoBehaviour {
                 listBundle[tips[i].bundleLink].Add(tips[i].name);
             }
         }
+        bundlesLeft = listBundle.Count;
         foreach (KeyValuePair<string, List<string>> bunles in listBundle) {
             DurakAssetBundleManager.Instance.GetFromAssetBundle<Sprite>(bunles.Key, bunles.Value.ToArray(), this.TipsLoaded);
         }
     }
 
     /// <summary>
-    /// Runs once per requested bundle, and each run starts its own Advicing coroutine.
+    /// Runs once per requested bundle; the last bundle to answer starts the Advicing coroutine.
     /// </summary>
     private void TipsLoaded(AssetBundleResponseDictionary<Sprite> response) {
         Dictionary<string, Sprite> sprites = response.response;
@@ -77,7 +79,7 @@ public class TipsManagerScipt : MonoBehaviour {
             Advices[sprite.Key].sprite = sprite.Value;
         }
 
-        if(instance != null) {
+        if(--bundlesLeft == 0 && instance != null) {
             StartCoroutine(Advicing());
         }
     }
@@ -104,7 +106,6 @@ public class TipsManagerScipt : MonoBehaviour {
             // Reads the head, then moves it to the tail, so advices A, B, C show as A, B, C, A.
             string advice = AdviceQueue.Peek();
             TipsInfo inf = Advices[advice];
-            // The sprite is still null while its bundle has not answered.
             last = inf.sprite;
             spriteScript.SetSprite(inf.sprite);
             movingScript.ShowTime = inf.time;
