@@ -16,7 +16,7 @@ public static class TestHost
     /// <summary>The example's start, with settings in a file of the tests' own.</summary>
     public static void Start(bool debugBuild = false)
     {
-        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests.prefs.json");
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId + ".prefs.json");
         Host.Start(debugBuild);
     }
 }
