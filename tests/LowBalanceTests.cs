@@ -61,6 +61,7 @@ public class LowBalanceTests
         Open(Gold, Exchange);
         EngineHost.Click(EngineHost.Find(Container + "/ExchangeBlock(Clone)/BuyButton"));
         Assert.True(EngineHost.RunUntil(() => Host.server.Received.Count == 2));
+        EngineHost.Frame();
         Assert.Null(EngineHost.Find(Popup));
         Assert.Equal("BUY_ITEM {\"itemId\":3,\"shopType\":0}\nGET_LOBBY_DATA \n", Host.Run("requests"));
 
