@@ -592,6 +592,7 @@ public class DurakBottomPanel : MonoBehaviour
     private void SetShowTrashCardsAvailable()
     {
         int lastChildIndex = showTrashCardsBtnGO.transform.childCount;
+        showTrashCardsBtnGO.transform.GetChild(lastChildIndex - 1).gameObject.SetActive(true);
         // The button is not re-enabled while a cooldown coroutine is pending.
         if (waitShowTrashCardCoroutine == null)
         {
