@@ -190,7 +190,7 @@ public class Draggable : MonoBehaviour, IPointerEnterHandler // required interfa
 
             Vector3 vectorNew = Vector3.zero;
             if (newEulerAngles != null && resultDist < 45) {
-                float neweDist = Quaternion.Angle(Quaternion.Euler(newEulerAngles.Value), Quaternion.Euler(result));
+                float neweDist = Quaternion.Angle(Quaternion.Euler(transform.eulerAngles), Quaternion.Euler(newEulerAngles.Value));
                 result = newEulerAngles.Value;
                 resultDist = neweDist;
                 vectorNew = newEulerAngles.Value;
