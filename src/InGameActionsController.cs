@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's paid help at the table. IsIdiot is true while the help for the fool (the
+/// The player's help at the table. IsIdiot is true while the help for the fool (the
 /// highlighting of playable cards) is on.
 /// </summary>
 public class InGameActionsController : MonoBehaviour
