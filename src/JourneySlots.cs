@@ -74,6 +74,8 @@ public class JourneySlots : MonoBehaviour {
 	static UnityEngine.Events.UnityAction ui;
 	void Awake() {
 		Messenger.AddListener(CONNECTION_EVENT.CONNECTION_CLOSED, OnDisconnect, gameObject);
+		Messenger<JourneySlotsView>.AddListener(JOURNEY_COMMAND.JOURNEY_GET_SLOTS, SetItems, gameObject);
+		Messenger<JourneySlotsView>.AddListener(JOURNEY_COMMAND.JOURNEY_SLOTS_SPIN, SetItems, gameObject);
 
 		CloseButton.onClick.RemoveAllListeners();
 		CloseButton.onClick.AddListener(Close);
