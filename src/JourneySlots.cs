@@ -122,6 +122,9 @@ public class JourneySlots : MonoBehaviour {
 	/// then for the reel sprites to load, and only then updates chains, balance and bets.
 	/// </summary>
 	IEnumerator<object> UpdateData(JourneySlotsView view){
+		// StartCoroutine runs this up to its first yield before SetItems stores updateCorountine,
+		// so a pass with nothing to wait for would leave it set and block Spin for good.
+		yield return null;
 		bool loading = false;
 		for(int i=0; i<view.reels.Count; i++){
 			reels[i].SetItems(view.reels[i]);
