@@ -15,16 +15,7 @@ public class JourneyVaultQuest : MonoBehaviour {
 	[SerializeField]
 	Animation fillAnim;
 
-	JourneyVaultQuestView data;
-
-	void Awake() {
-		Messenger<int>.AddListener(JOURNEY_EVENT.JOURNEY_SLOTS_BET_CHANGED, delegate(int bet) {
-			setAnimState(data, bet);
-		}, gameObject);
-	}
-
 	public void setAnimState(JourneyVaultQuestView data, int bet) {
-		this.data = data;
 		locker.SetActive(bet < data.minBet);
 	}
 
@@ -32,7 +23,6 @@ public class JourneyVaultQuest : MonoBehaviour {
 	/// Shows the fill. A full vault plays its fill animation, then runs onFilled, and returns true.
 	/// </summary>
 	public bool SetItems(JourneyVaultQuestView data, System.Action onFilled) {
-		this.data = data;
 		fill.fillAmount = Mathf.Clamp01((float)data.currentProgress / data.maxProgress);
 		progressText.text = TextFormater.MakeStringWithGaps(data.currentProgress, ",", 3) + " / " + TextFormater.MakeStringWithGaps(data.maxProgress, ",", 3);
 		if(data.currentProgress < data.maxProgress) {
