@@ -283,10 +283,13 @@ public class SlotsController : MonoBehaviour
 
     /// <summary>
     /// Called once per reel as it stops. For a locked reel, anim is null and both neighbours are
-    /// null.
+    /// null. Reels stopping after a disconnect find no spin (lists null) and are ignored.
     /// </summary>
     void WheelStopped(Animation anim, SlotsSector[] localNeighbours)
     {
+		if (animations == null) {
+			return;
+		}
 		animations.Add(anim);
         neighbours.Add(localNeighbours);
 		AudioScript.Instance.Play(SlotsAudio.Instance.SlotsSpinStop);

@@ -178,17 +178,18 @@ public class SlotsReel : MonoBehaviour
 			bool moving = SlotsSectorsManager.MoveSectors(sectors, Positions, indexes, speed * dt);
             if (!moving)
             {
-				// Stopping is decided only at step boundaries, once spinTime has passed.
-				// currentView is null after a disconnect.
-				if (SlotsController.currentView != null && time >= SlotsController.currentView.spinTime) {
+				// Stopping is decided only at step boundaries, once spinTime has passed, or at once
+				// after a disconnect (currentView is null then).
+				if (connectDead || SlotsController.currentView != null && time >= SlotsController.currentView.spinTime) {
 	                if (AwardId >= 0 && !received)
 	                {
 	                    received = true;
 	                }
 	                // The reel stops when the award sector sits in the middle row, or
-	                // unconditionally after a disconnect.
+	                // unconditionally after a disconnect, on the middle sector when no award came.
 	                if (AwardId == indexes[currentIndex] || connectDead)
                     {
+                        AwardId = AwardId < 0 ? indexes[currentIndex] : AwardId;
                         StopSpinning();
                     }
 				}
