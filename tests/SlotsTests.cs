@@ -41,6 +41,7 @@ public class SlotsTests
         Host.Run("scene SLOT_MINI_GAME");
         GameObject owner = new GameObject("Listeners");
         Object.DontDestroyOnLoad(owner);
+        // SCENE_LOADED counts 1, or 100 when some sector still lacks its sprite.
         Messenger.AddListener(POPUP_EVENT.SCENE_LOADED, () =>
             sceneLoaded += Go("Reels").GetComponentsInChildren<SlotsSector>().All(c => c.componentSprite.GetComponent<Image>().sprite != null) ? 1 : 100, owner);
         Messenger<bool>.AddListener(POPUP_EVENT.BLOCK_CLICKS, b => clicksUnblocked += b ? 0 : 1, owner);
@@ -98,7 +99,9 @@ public class SlotsTests
         int[] wins = { 3, 5, 1 };
         for (int i = 0; i < 3; i++)
         {
-            Assert.Equal(wins[i], Sectors(i).Single(s => s.rectTransform.localPosition.y == 0).view.sectorId);
+            SlotsSector middle = Sectors(i).Single(s => s.rectTransform.localPosition.y == 0);
+            Assert.Equal(wins[i], middle.view.sectorId);
+            Assert.Equal(i < 2, middle.GetComponent<Animation>().played.Contains(SlotsController.SymbolAnimName));
         }
         // Neighbours of the winners on the open reels are blurred to their inactive sprites.
         Assert.Equal(new[] { 2, 4, 4, 6 }, new[] { 0, 1 }.SelectMany(i => Sectors(i))
@@ -145,10 +148,11 @@ public class SlotsTests
         Host.Run("send USER_COMMAND.LOGIN_SUCCESS");
         Assert.True(WaitFor(MINI_GAMES_COMMAND.SLOT_MINI_GAME, 2));
         Host.Run("reply MINI_GAMES_COMMAND.SPIN_SLOT " + Reward);
-        Host.Run("send MINI_GAMES_COMMAND.SLOT_MINI_GAME " + View(1));
+        Host.Run("send MINI_GAMES_COMMAND.SLOT_MINI_GAME " + View(2));
         Host.Run("click Slots/PlayButton");
         Assert.True(WaitFor(MINI_GAMES_COMMAND.SPIN_ENDED));
         Assert.Equal("12K", Text("SpinReward"));
+        Assert.True(Play().interactable);
         Assert.Equal(0, exceptions);
     }
 
