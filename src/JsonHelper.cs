@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -23,22 +22,6 @@ public static class JsonHelper
         catch (JsonException)
         {
             return default(T);
-        }
-    }
-
-    public static object ToObject(string json, Type type)
-    {
-        if (string.IsNullOrEmpty(json))
-        {
-            return null;
-        }
-        try
-        {
-            return JsonConvert.DeserializeObject(json, type);
-        }
-        catch (JsonException)
-        {
-            return null;
         }
     }
 
