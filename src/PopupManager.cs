@@ -28,6 +28,7 @@ public class PopupManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         Messenger<PopupView>.AddListener(POPUP_EVENT.ADD_POPUP_TO_QUEUE, AddToQueue, gameObject);
         // Server messages whose data is a popup view open that popup.
+        Messenger<NewsResponse>.AddListener(SUPPORT_COMMAND.GET_SOME_NEWS, v => v.addToQueue(), gameObject);
     }
 
     private void OnDestroy()

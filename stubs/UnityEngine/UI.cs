@@ -42,6 +42,8 @@ namespace UnityEngine.UI
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
         public bool IsInteractable() { return interactable; }
         public virtual string Shows() { return interactable ? "" : " interactable=false"; }
+        /// <summary>Gives the element the focus: nothing to do with no event system.</summary>
+        public void Select() { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -127,11 +129,30 @@ namespace UnityEngine.UI
         public void StopMovement() { velocity = Vector2.zero; }
     }
 
-    public class ContentSizeFitter : Behaviour
+    public class ContentSizeFitter : Behaviour, EngineHost.ITicking
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit;
         public FitMode verticalFit;
+
+        /// <summary>With a vertical fit, the height becomes the sum of the active children's (each fitted first if it has a fitter on).</summary>
+        public void SetLayoutVertical()
+        {
+            if (verticalFit == FitMode.Unconstrained) return;
+            float height = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                ContentSizeFitter inner = child.GetComponent<ContentSizeFitter>();
+                if (inner != null && inner.enabled) inner.SetLayoutVertical();
+                height += ((RectTransform)child).sizeDelta.y;
+            }
+            RectTransform rt = (RectTransform)transform;
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, height);
+        }
+
+        void EngineHost.ITicking.Tick(float dt) { if (enabled) SetLayoutVertical(); }
+        public bool IsActive() { return isActiveAndEnabled; }
     }
 }
 
