@@ -322,11 +322,11 @@ public class NewsCommentsScript : MonoBehaviour
             NumeralEndings commentsEndings = new NumeralEndings("КОММЕНТАРИ", "Й", "Я", "ЕВ");
             if (batchSize == 1)
             {
-                nextCommentsButtonGO.GetComponentInChildren<Text>().text = "ПРЕДЫДУЩИЙ КОММЕНТАРИЙ";
+                nextCommentsButtonGO.GetComponentInChildren<Text>(true).text = "ПРЕДЫДУЩИЙ КОММЕНТАРИЙ";
             }
             else
             {
-                nextCommentsButtonGO.GetComponentInChildren<Text>().text = 
+                nextCommentsButtonGO.GetComponentInChildren<Text>(true).text = 
                     previousEndings.PutWord(batchSize) + " " + batchSize + commentsEndings.PutSpaceAndWord(batchSize);
             }
             nextCommentsButtonGO.SetActive(true);
@@ -382,7 +382,7 @@ public class NewsCommentsScript : MonoBehaviour
             int newCommentsCount = initialCommentResponse.newComments.Count;
             if (newCommentsCount > 0)
             {
-                newCommentsButtonGO.GetComponentInChildren<Text>().text = "НОВЫЕ КОММЕНТАРИИ (" + newCommentsCount + ")";
+                newCommentsButtonGO.GetComponentInChildren<Text>(true).text = "НОВЫЕ КОММЕНТАРИИ (" + newCommentsCount + ")";
                 newCommentsButtonGO.SetActive(true);
             }
             else

@@ -88,6 +88,7 @@ public class NewsScrollTest : MonoBehaviour
 
                 NewsScrollItemViewHolder vh = new NewsScrollItemViewHolder();
                 Rect prefabRect = adapterParams.newsItemPrefab.rect;
+                if (model.estimatedSize == -1f) model.estimatedSize = prefabRect.height;
 			}
 
 			// The data list is replaced, not appended to, so afterwards the view holds exactly

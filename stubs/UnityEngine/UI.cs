@@ -135,14 +135,15 @@ namespace UnityEngine.UI
         public FitMode horizontalFit;
         public FitMode verticalFit;
 
-        /// <summary>With a vertical fit, the height becomes the sum of the active children's (each fitted first if it has a fitter on).</summary>
+        /// <summary>With a vertical fit, the height becomes the sum of the active children's, each fitted first if it has a fitter on
+        /// (children destroyed this frame no longer count, as at the engine's layout time).</summary>
         public void SetLayoutVertical()
         {
             if (verticalFit == FitMode.Unconstrained) return;
             float height = 0;
             foreach (Transform child in transform)
             {
-                if (!child.gameObject.activeSelf) continue;
+                if (!child.gameObject.activeSelf || EngineHost.Destroying(child.gameObject)) continue;
                 ContentSizeFitter inner = child.GetComponent<ContentSizeFitter>();
                 if (inner != null && inner.enabled) inner.SetLayoutVertical();
                 height += ((RectTransform)child).sizeDelta.y;
