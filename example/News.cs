@@ -42,10 +42,13 @@ public static partial class Prefabs
 
         GameObject comments = Fitter(Build.Go("Comments", item));
         Button next = Build.Button(comments, "NextComments", "");
-        ((RectTransform)next.transform).sizeDelta = new Vector2(100, 40);
         GameObject container = Fitter(Build.Go("Container", comments, 0));
         Button newer = Build.Button(comments, "NewComments", "");
         Button collapse = Build.Button(comments, "Collapse", "СВЕРНУТЬ");
+        foreach (Button button in new[] { next, newer, collapse })
+        {
+            ((RectTransform)button.transform).sizeDelta = new Vector2(100, 40);
+        }
         newer.gameObject.SetActive(false);
         collapse.gameObject.SetActive(false);
         GameObject mine = Build.Go("MyComment", comments, 60);
