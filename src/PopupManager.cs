@@ -31,6 +31,7 @@ public class PopupManager : MonoBehaviour
         Messenger<LowBalanceView>.AddListener(SHOP_COMMAND.LOW_BALANCE, v => v.addToQueue(), gameObject);
         Messenger<LoginFailPopupView>.AddListener(LOGIN_COMMAND.LOGIN_FAIL, v => v.addToQueue(), gameObject);
         Messenger<SingleDialogResponse>.AddListener(MESSAGES_COMMAND.CONV_MESSAGES, v => v.addToQueue(), gameObject);
+        Messenger<NewsResponse>.AddListener(SUPPORT_COMMAND.GET_SOME_NEWS, v => v.addToQueue(), gameObject);
     }
 
     private void OnDestroy()
