@@ -24,11 +24,9 @@ public static partial class Prefabs
         {
             scrollRect = scrollRect, krytilkoGO = krytilko.gameObject, prefab = (RectTransform)item.transform
         });
-        // Added once it is a prefab, so that its Awake (listeners, timer) runs on the shown popup only.
-        Build.Prefab(popup);
         Build.Add<PopupNewsScript>(popup, "parentGO", popup, "parentBtn", background, "closeBtn", close,
             "content", content.transform, "newsPrefab", item, "newsScroll", newsScroll);
-        return popup;
+        return Build.Prefab(popup);
     }
 
     static GameObject NewsItem()

@@ -6,15 +6,9 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Prefabs
 {
-    /// <summary>A prefab root: kept out of the scene from the start, so its scripts never wake.</summary>
-    static GameObject PopupsPrefabRoot(string name)
-    {
-        return EngineHost.MakePrefab(new GameObject(name));
-    }
-
     public static GameObject LOGIN_FAIL()
     {
-        GameObject root = PopupsPrefabRoot("LoginFailPopup");
+        GameObject root = Build.Root("LoginFailPopup");
         Button background = Build.Button(root, "Background");
         GameObject panel = Build.Go("Panel", root);
         Text header = Build.Text(panel, "Header");
@@ -23,27 +17,27 @@ public static partial class Prefabs
         Button close = Build.Button(panel, "CloseButton", "X");
         Build.Add<LoginFailPopupScript>(root, "parentGO", background.gameObject, "closeButtonGO", close.gameObject,
             "functionTextGO", text.gameObject, "popupHeader", header.gameObject, "confirmButtonGO", confirm.gameObject);
-        return root;
+        return Build.Prefab(root);
     }
 
     public static GameObject DEBUG()
     {
-        GameObject root = PopupsPrefabRoot("DebugPopup");
+        GameObject root = Build.Root("DebugPopup");
         Build.Add<PopupDebug>(root, "text", Build.Text(root, "Text"));
-        return root;
+        return Build.Prefab(root);
     }
 
     public static GameObject DIALOG_WITH_ACTION()
     {
-        GameObject root = PopupsPrefabRoot("DialogWithActionPopup");
+        GameObject root = Build.Root("DialogWithActionPopup");
         Build.Add<ChooseDialogWithActionPopupScript>(root, "headerText", Build.Text(root, "Header"), "text", Build.Text(root, "Text"),
             "actionButton", Build.Button(root, "ActionButton", "OK"));
-        return root;
+        return Build.Prefab(root);
     }
 
     public static GameObject SINGLE_DIALOG()
     {
-        GameObject root = PopupsPrefabRoot("DialogPopup");
+        GameObject root = Build.Root("DialogPopup");
         GameObject background = Build.Image(root, "Background").gameObject;
         GameObject top = Build.Go("Top", root);
         GameObject avatar = Build.Go("Avatar", top);
@@ -74,13 +68,13 @@ public static partial class Prefabs
             "avatarImg", avatarGroup.avatarImage, "avatarFrameImage", avatarGroup.frameImage, "avatarGroupScript", avatarGroup,
             "waitingForResponseGO", waiting.gameObject, "OnlineImg", Build.Sprite("online"), "OfflineImg", Build.Sprite("offline"));
         input.onValueChanged.AddPersistentListener(script, "OnEditMessageText");
-        return root;
+        return Build.Prefab(root);
     }
 
     static GameObject ChatMessagePrefab(string name)
     {
-        GameObject root = PopupsPrefabRoot(name);
+        GameObject root = Build.Root(name);
         Build.Add<DialogElementScript>(root, "messageText", Build.Text(root, "Message"), "dateText", Build.Text(root, "Date"));
-        return root;
+        return Build.Prefab(root);
     }
 }
