@@ -36,7 +36,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool mute;
-        public float volume = 1f;
         public bool isPlaying { get; private set; }
         float left;
         /// <summary>Every clip played with PlayOneShot, in order.</summary>
@@ -69,7 +68,6 @@ namespace UnityEngine
         public readonly List<string> played = new List<string>();
 
         public bool isPlaying { get { return current != null; } }
-        public bool IsPlaying(string name) { return current == name; }
         public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
         public AnimationClip GetClip(string name) { clips.TryGetValue(name, out AnimationClip c); return c; }
 
@@ -102,17 +100,10 @@ namespace UnityEngine
     {
         /// <summary>Every trigger set, in order; the host calls the animation's event methods itself.</summary>
         public readonly List<string> triggers = new List<string>();
-        public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         /// <summary>The state the host says the animator is in.</summary>
         public string state = "";
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void Play(string stateName) { state = stateName; }
         public bool IsInTransition(int layerIndex) { return false; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { state = state }; }
     }
@@ -125,28 +116,21 @@ namespace UnityEngine
             asset.name = name;
             return asset;
         }
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     /// <summary>Loads by URL: done one frame after it was made, with blank placeholders named after the URL.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         readonly int frame = Time.frameCount;
         public readonly string url;
         public WWW(string url) { this.url = url; }
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
 
         public bool isDone { get { return Time.frameCount > frame; } }
         public override bool keepWaiting { get { return !isDone; } }
-        public string error { get { return null; } }
-        public float progress { get { return isDone ? 1 : 0; } }
         public Texture2D texture { get { return new Texture2D { name = url }; } }
         public AssetBundle assetBundle { get { return new AssetBundle { name = url }; } }
         public AudioClip GetAudioClip() { return new AudioClip { name = url }; }
-        public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(); }
-        public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(); }
-        public void Dispose() { }
     }
 
     public class Collider : Component
@@ -157,13 +141,10 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 size = Vector3.one;
-        public Vector3 center = Vector3.zero;
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }

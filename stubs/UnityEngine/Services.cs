@@ -16,10 +16,9 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup { get { return time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public interface ILogHandler
     {
@@ -62,11 +61,10 @@ namespace UnityEngine
         public static void Log(object message) { logger.logHandler.LogFormat(LogType.Log, null, "{0}", message); }
         public static void LogWarning(object message) { logger.logHandler.LogFormat(LogType.Warning, null, "{0}", message); }
         public static void LogError(object message) { logger.logHandler.LogFormat(LogType.Error, null, "{0}", message); }
-        public static void LogFormat(string format, params object[] args) { logger.logHandler.LogFormat(LogType.Log, null, format, args); }
         public static void LogException(Exception exception) { logger.logHandler.LogException(exception, null); }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
+    public enum RuntimePlatform { WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
     public static class Application
     {
@@ -75,7 +73,6 @@ namespace UnityEngine
         /// <summary>Set by the host to play a platform.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         internal static void ClearLogListeners() { logMessageReceived = null; }
         internal static void Raise(string text, string stack, LogType type) { logMessageReceived?.Invoke(text, stack, type); }
     }
@@ -89,7 +86,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution { get; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; private set; }
@@ -106,7 +103,7 @@ namespace UnityEngine
         public static void Vibrate() { vibrations++; }
     }
 
-    public class TouchScreenKeyboard { public string text; }
+    public class TouchScreenKeyboard { }
 
     /// <summary>Kept in a JSON file (the host may point <see cref="path"/> elsewhere), so settings outlive a run.</summary>
     public static class PlayerPrefs
@@ -137,7 +134,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) ? Convert.ToInt32(v) : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) ? Convert.ToSingle(v) : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) ? v.ToString() : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(path, JsonConvert.SerializeObject(Values)); }
     }
@@ -166,7 +162,6 @@ namespace UnityEngine
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
 
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
     }
 }
 

@@ -9,8 +9,6 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour, EngineHost.IShows
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public virtual string Shows() { return color.a < 0.999f ? " alpha=" + EngineHost.F(color.a) : ""; }
     }
 
@@ -20,7 +18,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
         public override string Shows()
         {
             return (sprite != null ? " sprite=" + sprite.name : "") + (fillAmount < 1f ? " fill=" + EngineHost.F(fillAmount) : "") + base.Shows();
@@ -31,16 +28,12 @@ namespace UnityEngine.UI
     {
         string value = "";
         public virtual string text { get { return value; } set { this.value = value ?? ""; } }
-        public int fontSize = 14;
         public override string Shows() { return " text=\"" + value.Replace("\n", "\\n") + "\"" + base.Shows(); }
     }
 
     public class Selectable : Behaviour, EngineHost.IShows
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-        public bool IsInteractable() { return interactable; }
         public virtual string Shows() { return interactable ? "" : " interactable=false"; }
         /// <summary>Gives the element the focus: nothing to do with no event system.</summary>
         public void Select() { }
@@ -75,7 +68,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get { return maxValue == minValue ? 0 : (current - minValue) / (maxValue - minValue); } }
         public override string Shows() { return " value=" + EngineHost.F(current) + base.Shows(); }
     }
 
@@ -86,7 +78,6 @@ namespace UnityEngine.UI
         string current = "";
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public int characterLimit;
         public string text
         {
             get { return current; }
@@ -106,33 +97,24 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal;
         public bool vertical = true;
-        public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 position = new Vector2(0, 1);
         public Vector2 normalizedPosition
         {
             get { return position; }
-            set { if (value == position) return; position = value; onValueChanged.Invoke(value); }
+            private set { if (value == position) return; position = value; onValueChanged.Invoke(value); }
         }
         public float verticalNormalizedPosition
         {
             get { return position.y; }
             set { normalizedPosition = new Vector2(position.x, value); }
         }
-        public float horizontalNormalizedPosition
-        {
-            get { return position.x; }
-            set { normalizedPosition = new Vector2(value, position.y); }
-        }
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     public class ContentSizeFitter : Behaviour, EngineHost.ITicking
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit;
+        public enum FitMode { Unconstrained, PreferredSize }
         public FitMode verticalFit;
 
         /// <summary>With a vertical fit, the height becomes the sum of the active children's, each fitted first if it has a fitter on
