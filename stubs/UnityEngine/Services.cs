@@ -38,13 +38,13 @@ namespace UnityEngine
         public void LogFormat(LogType logType, Object context, string format, params object[] args)
         {
             string text = string.Format(format, args);
-            if (Debug.console) Console.Error.WriteLine(logType + ": " + text);
+            Console.Error.WriteLine(logType + ": " + text);
             Application.Raise(text, Environment.StackTrace, logType);
         }
 
         public void LogException(Exception exception, Object context)
         {
-            if (Debug.console) Console.Error.WriteLine("Exception: " + exception);
+            Console.Error.WriteLine("Exception: " + exception);
             Application.Raise(exception.Message, exception.StackTrace ?? string.Empty, LogType.Exception);
         }
     }
@@ -55,8 +55,6 @@ namespace UnityEngine
         public static readonly Logger logger = new Logger(consoleHandler);
         /// <summary>The host's switch for a debug build.</summary>
         public static bool isDebugBuild { get; set; }
-        /// <summary>The host's switch for console output.</summary>
-        public static bool console = true;
 
         public static void Log(object message) { logger.logHandler.LogFormat(LogType.Log, null, "{0}", message); }
         public static void LogWarning(object message) { logger.logHandler.LogFormat(LogType.Warning, null, "{0}", message); }
