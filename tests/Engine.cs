@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -18,5 +19,11 @@ public static class TestHost
     {
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId + ".prefs.json");
         Host.Start(debugBuild);
+    }
+
+    /// <summary>The text an object shows.</summary>
+    public static string TextAt(string path)
+    {
+        return EngineHost.Find(path).GetComponent<Text>().text;
     }
 }

@@ -21,11 +21,6 @@ public class LowBalanceTests
         Host.Run("send SHOP_COMMAND.LOW_BALANCE {" + fields + ",\"items\":[" + string.Join(",", items) + "]}");
     }
 
-    static string TextOf(string path)
-    {
-        return EngineHost.Find(path).GetComponent<Text>().text;
-    }
-
     static string[] Blocks()
     {
         return EngineHost.Find(Container).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
@@ -39,14 +34,14 @@ public class LowBalanceTests
         Store.AddProduct(new StoreProduct("pack_listed", "99", "RUB"));
         Open("\"popupType\":0,\"offerPercent\":50", Offer, Pack, Exchange);
 
-        Assert.Equal("НЕДОСТАТОЧНО ЗОЛОТА", TextOf(Popup + "/Window/Header"));
+        Assert.Equal("НЕДОСТАТОЧНО ЗОЛОТА", TestHost.TextAt(Popup + "/Window/Header"));
         Assert.Equal(new[] { "OneTimeOfferBlock(Clone)", "Delimiter(Clone)", "BuyBlock(Clone)", "Delimiter(Clone)", "ExchangeBlock(Clone)" }, Blocks());
-        Assert.Equal("2500", TextOf(Container + "/OneTimeOfferBlock(Clone)/OldCount"));
+        Assert.Equal("2500", TestHost.TextAt(Container + "/OneTimeOfferBlock(Clone)/OldCount"));
         Assert.Equal("sale_50", EngineHost.Find(Container + "/OneTimeOfferBlock(Clone)/SaleArrow").GetComponent<Image>().sprite.name);
-        Assert.Equal("Купить", TextOf(Container + "/OneTimeOfferBlock(Clone)/BuyButton/Text"));
-        Assert.Equal("99 RUB", TextOf(Container + "/BuyBlock(Clone)/BuyButton/Text"));
+        Assert.Equal("Купить", TestHost.TextAt(Container + "/OneTimeOfferBlock(Clone)/BuyButton/Text"));
+        Assert.Equal("99 RUB", TestHost.TextAt(Container + "/BuyBlock(Clone)/BuyButton/Text"));
         Assert.Equal("gold_pile", EngineHost.Find(Container + "/BuyBlock(Clone)/Pile").GetComponent<Image>().sprite.name);
-        Assert.Equal("20000", TextOf(Container + "/ExchangeBlock(Clone)/BuyButton/Text"));
+        Assert.Equal("20000", TestHost.TextAt(Container + "/ExchangeBlock(Clone)/BuyButton/Text"));
 
         EngineHost.Find(Popup).GetComponent<IPopup>().Init(JsonHelper.ToObject<LowBalanceView>("{\"popupType\":0,\"offerPercent\":30,\"items\":[" + Offer + "]}"));
         EngineHost.Frame();
@@ -83,11 +78,11 @@ public class LowBalanceTests
     {
         TestHost.Start();
         Open("\"popupType\":1,\"bonusAvailable\":true,\"bonusTimer\":2000", Exchange);
-        Assert.Equal("НЕДОСТАТОЧНО ДОЛЛАРОВ", TextOf(Popup + "/Window/Header"));
+        Assert.Equal("НЕДОСТАТОЧНО ДОЛЛАРОВ", TestHost.TextAt(Popup + "/Window/Header"));
         Assert.Equal("Bonus", Blocks().Last());
         Assert.False(EngineHost.Find(Container + "/Bonus/BonusButton").activeSelf);
         Assert.False(EngineHost.Find(Container + "/Bonus/Ready").activeSelf);
-        Assert.Equal("00:00:02", TextOf(Container + "/Bonus/Timer"));
+        Assert.Equal("00:00:02", TestHost.TextAt(Container + "/Bonus/Timer"));
 
         EngineHost.Advance(2.1f);
         Assert.True(EngineHost.Find(Container + "/Bonus/Ready").activeSelf);
@@ -121,12 +116,12 @@ public class LowBalanceTests
         EngineHost.Frame();
         Assert.Equal("tile_background", background.sprite.name);
         Assert.Equal("http://cdn/gold_500.png", EngineHost.Find("Chest/Tile/Item").GetComponent<Image>().sprite.name);
-        Assert.Equal("500 золота", TextOf("Chest/Tile/Count"));
+        Assert.Equal("500 золота", TestHost.TextAt("Chest/Tile/Count"));
         Assert.False(mark.activeSelf);
         Assert.True(script.endShowDuplicate);
 
         script.InitItems(null, "x3", null);
-        Assert.Equal("x3", TextOf("Chest/Tile/Count"));
+        Assert.Equal("x3", TestHost.TextAt("Chest/Tile/Count"));
         Assert.False(mark.activeSelf);
     }
 }

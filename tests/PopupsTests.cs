@@ -11,19 +11,9 @@ public class PopupsTests
         + "\"userName\":\"0123456789012345678901234567890123456789_long\",\"isOnline\":true,\"withUserId\":7,"
         + "\"items\":[{\"message\":\"newest\",\"isMyMsg\":false},{\"message\":\"oldest\",\"isMyMsg\":true}]}";
 
-    static GameObject Find(string path)
-    {
-        return EngineHost.Find(path);
-    }
-
-    static string TextAt(string path)
-    {
-        return Find(path).GetComponent<Text>().text;
-    }
-
     static string[] Messages()
     {
-        return Find(Chat + "/Scroll/Content").GetComponentsInChildren<DialogElementScript>()
+        return EngineHost.Find(Chat + "/Scroll/Content").GetComponentsInChildren<DialogElementScript>()
             .Select(e => e.name + ":" + e.transform.Find("Message").GetComponent<Text>().text).ToArray();
     }
 
@@ -45,20 +35,20 @@ public class PopupsTests
         foreach (var (code, text, control) in cases)
         {
             Host.Run("send LOGIN_COMMAND.LOGIN_FAIL {\"error\":" + code + "}");
-            Assert.Equal("Ошибка входа", TextAt(popup + "/Panel/Header"));
-            Assert.Equal(text, TextAt(popup + "/Panel/Text"));
+            Assert.Equal("Ошибка входа", TestHost.TextAt(popup + "/Panel/Header"));
+            Assert.Equal(text, TestHost.TextAt(popup + "/Panel/Text"));
             Host.Run("click " + popup + "/" + control);
-            Assert.Null(Find(popup));
+            Assert.Null(EngineHost.Find(popup));
         }
 
         Host.Run("send LOGIN_COMMAND.LOGIN_FAIL {\"error\":1000}");
-        EngineHost.Call(Find(popup).GetComponent<LoginFailPopupScript>(), "WaitLogin");
-        Assert.Equal("Ожидание входа", TextAt(popup + "/Panel/Header"));
-        Assert.False(Find(popup + "/Panel/ConfirmButton").activeSelf);
+        EngineHost.Call(EngineHost.Find(popup).GetComponent<LoginFailPopupScript>(), "WaitLogin");
+        Assert.Equal("Ожидание входа", TestHost.TextAt(popup + "/Panel/Header"));
+        Assert.False(EngineHost.Find(popup + "/Panel/ConfirmButton").activeSelf);
         Host.Run("click " + popup + "/Background");
-        Assert.NotNull(Find(popup));
+        Assert.NotNull(EngineHost.Find(popup));
         Host.Run("click " + popup + "/Panel/CloseButton");
-        Assert.Null(Find(popup));
+        Assert.Null(EngineHost.Find(popup));
     }
 
     [Fact]
@@ -66,13 +56,13 @@ public class PopupsTests
     {
         TestHost.Start();
         new DebugPopupView { text = "first" }.addToQueue();
-        Find("PopupManager/DebugPopup(Clone)").GetComponent<PopupDebug>().AddText("second");
-        Assert.Equal("first \n second", TextAt("PopupManager/DebugPopup(Clone)/Text"));
+        EngineHost.Find("PopupManager/DebugPopup(Clone)").GetComponent<PopupDebug>().AddText("second");
+        Assert.Equal("first \n second", TestHost.TextAt("PopupManager/DebugPopup(Clone)/Text"));
 
         TestHost.Start(debugBuild: true);
         new DebugPopupView { text = "first" }.addToQueue();
         EngineHost.Frame();
-        Assert.Null(Find("PopupManager/DebugPopup(Clone)"));
+        Assert.Null(EngineHost.Find("PopupManager/DebugPopup(Clone)"));
     }
 
     [Fact]
@@ -80,13 +70,13 @@ public class PopupsTests
     {
         TestHost.Start();
         Host.Run(Conversation);
-        Assert.Equal(new[] { "av/7.png", "fr/2.png" }, new[] { "Picture", "Frame" }.Select(n => Find(Chat + "/Top/Avatar/" + n).GetComponent<Image>().sprite.name));
-        Assert.Equal("01234567890123456789012345678901234...", TextAt(Chat + "/Top/Name"));
-        Assert.Equal("ONLINE", TextAt(Chat + "/Top/Online"));
-        Assert.Equal("online", Find(Chat + "/Top/OnlineUnderline").GetComponent<Image>().sprite.name);
+        Assert.Equal(new[] { "av/7.png", "fr/2.png" }, new[] { "Picture", "Frame" }.Select(n => EngineHost.Find(Chat + "/Top/Avatar/" + n).GetComponent<Image>().sprite.name));
+        Assert.Equal("01234567890123456789012345678901234...", TestHost.TextAt(Chat + "/Top/Name"));
+        Assert.Equal("ONLINE", TestHost.TextAt(Chat + "/Top/Online"));
+        Assert.Equal("online", EngineHost.Find(Chat + "/Top/OnlineUnderline").GetComponent<Image>().sprite.name);
         Assert.Equal(new[] { "MyMessage(Clone):oldest", "NotMyMessage(Clone):newest" }, Messages());
 
-        InputField input = Find(Chat + "/Bottom/Input").GetComponent<InputField>();
+        InputField input = EngineHost.Find(Chat + "/Bottom/Input").GetComponent<InputField>();
         input.text = "   ";
         Host.Run("click " + Chat + "/Bottom/SendButton");
         Assert.Equal("   ", input.text);
@@ -100,8 +90,8 @@ public class PopupsTests
         Assert.Equal("LAST_CONV_MESSAGE {\"userId\":7}", Requests(2)[1]);
         Host.Run("send MESSAGES_COMMAND.LAST_CONV_MESSAGE {\"message\":\"bye\",\"isMyMsg\":false,\"isOnline\":false}");
         Assert.Equal(new[] { "oldest", "newest", "see you", "bye" }, Messages().Select(m => m.Split(':')[1]));
-        Assert.Equal("OFFLINE", TextAt(Chat + "/Top/Online"));
-        Assert.Equal("offline", Find(Chat + "/Top/OnlineUnderline").GetComponent<Image>().sprite.name);
+        Assert.Equal("OFFLINE", TestHost.TextAt(Chat + "/Top/Online"));
+        Assert.Equal("offline", EngineHost.Find(Chat + "/Top/OnlineUnderline").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
@@ -121,14 +111,14 @@ public class PopupsTests
         Assert.Equal(2, Messages().Length);
 
         Host.Run("click " + Chat + "/Top/BackButton");
-        Assert.Null(Find(Chat));
+        Assert.Null(EngineHost.Find(Chat));
         Assert.Equal(new[] { "MARK_CONV_AS {\"userId\":7}", "COUNT_CONV_NEW {\"status\":1}" }, Requests(2));
 
         const string dialog = "PopupManager/DialogWithActionPopup(Clone)";
-        Assert.Equal("Сообщение", TextAt(dialog + "/Header"));
-        Assert.StartsWith("Невозможно отправить сообщение.", TextAt(dialog + "/Text"));
+        Assert.Equal("Сообщение", TestHost.TextAt(dialog + "/Header"));
+        Assert.StartsWith("Невозможно отправить сообщение.", TestHost.TextAt(dialog + "/Text"));
         Host.Run("click " + dialog + "/ActionButton");
-        Assert.Equal(0, Find("PopupManager").transform.childCount);
+        Assert.Equal(0, EngineHost.Find("PopupManager").transform.childCount);
     }
 
     [Fact]
@@ -138,11 +128,11 @@ public class PopupsTests
         new LoginFailPopupView { error = 1000 }.addToQueue();
         new DebugPopupView { text = "next" }.addToQueue();
         EngineHost.Frame();
-        Assert.NotNull(Find("PopupManager/LoginFailPopup(Clone)"));
-        Assert.Null(Find("PopupManager/DebugPopup(Clone)"));
+        Assert.NotNull(EngineHost.Find("PopupManager/LoginFailPopup(Clone)"));
+        Assert.Null(EngineHost.Find("PopupManager/DebugPopup(Clone)"));
 
         Host.Run("click PopupManager/LoginFailPopup(Clone)/Panel/CloseButton");
-        Assert.Null(Find("PopupManager/LoginFailPopup(Clone)"));
-        Assert.Equal("next", TextAt("PopupManager/DebugPopup(Clone)/Text"));
+        Assert.Null(EngineHost.Find("PopupManager/LoginFailPopup(Clone)"));
+        Assert.Equal("next", TestHost.TextAt("PopupManager/DebugPopup(Clone)/Text"));
     }
 }
