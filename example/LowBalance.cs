@@ -20,6 +20,8 @@ public static partial class Prefabs
         GameObject ready = Build.Text(bonus, "Ready", "Бонус готов!").gameObject;
         GameObject notReady = Build.Text(bonus, "NotReady", "Бонус через").gameObject;
         Text timer = Build.Text(bonus, "Timer");
+        notReady.SetActive(false);
+        timer.gameObject.SetActive(false);
         Button bonusButton = Build.Button(bonus, "BonusButton", "Играть");
         Build.Add<LowBalancePopupScript>(root, "parentButton", back, "closeButton", close,
             "container", (RectTransform)container.transform, "headerText", header,

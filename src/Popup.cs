@@ -22,6 +22,6 @@ public abstract class Popup<T> : MonoBehaviour, IPopup where T : PopupView
 
     public void ClosePopup()
     {
-        PopupManager.instance.DestroyPopup();
+        PopupManager.instance.ClosePopup(gameObject);
     }
 }

@@ -44,6 +44,12 @@ public class PopupManager : MonoBehaviour
 
     private void AddToQueue(PopupView view)
     {
+        if (current != null && view.GetPopupType() == POPUP_TYPE.DIALOG_WITH_ACTION)
+        {
+            // A dialog with an action acts on the open popup, so it shows at once over it.
+            Show(view, false);
+            return;
+        }
         queue.Enqueue(view);
         if (current == null)
         {
@@ -56,16 +62,27 @@ public class PopupManager : MonoBehaviour
         current = null;
         while (current == null && queue.Count > 0)
         {
-            PopupView view = queue.Dequeue();
-            PopupPrefab entry = prefabs.Find(p => p.type == view.GetPopupType());
-            if (entry == null)
-            {
-                Debug.LogError("PopupManager >> no prefab for " + view.GetPopupType());
-                continue;
-            }
-            current = Instantiate(entry.prefab, transform);
-            current.GetComponent<IPopup>().Init(view);
+            Show(queue.Dequeue(), true);
         }
+    }
+
+    /// <summary>
+    /// Makes the view's popup from its type's prefab, as the current one or over it, and fills it.
+    /// </summary>
+    private void Show(PopupView view, bool asCurrent)
+    {
+        PopupPrefab entry = prefabs.Find(p => p.type == view.GetPopupType());
+        if (entry == null)
+        {
+            Debug.LogError("PopupManager >> no prefab for " + view.GetPopupType());
+            return;
+        }
+        GameObject popup = Instantiate(entry.prefab, transform);
+        if (asCurrent)
+        {
+            current = popup;
+        }
+        popup.GetComponent<IPopup>().Init(view);
     }
 
     /// <summary>
@@ -78,6 +95,21 @@ public class PopupManager : MonoBehaviour
             Destroy(current);
         }
         ShowNext();
+    }
+
+    /// <summary>
+    /// Closes this popup: the current one as DestroyPopup does, one shown over it alone.
+    /// </summary>
+    public void ClosePopup(GameObject popup)
+    {
+        if (popup == current)
+        {
+            DestroyPopup();
+        }
+        else
+        {
+            Destroy(popup);
+        }
     }
 
     /// <summary>

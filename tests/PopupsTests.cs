@@ -95,7 +95,25 @@ public class PopupsTests
     }
 
     [Fact]
-    public void AFailedSendQueuesTheMessageDialogAndThePhoneBackButtonClosesTheChatMarkingItRead()
+    public void AFailedSendShowsTheMessageDialogOverTheChatWhoseButtonClosesBothAndKeepsTheQueue()
+    {
+        TestHost.Start();
+        Host.Run(Conversation);
+        Host.Run("send LOGIN_COMMAND.LOGIN_FAIL {\"error\":1001}");
+        Host.Run("send MESSAGES_COMMAND.SEND_MESSAGE_TO_USER {\"message\":\"\",\"isMyMsg\":true}");
+        Assert.Equal(2, Messages().Length);
+
+        const string dialog = "PopupManager/DialogWithActionPopup(Clone)";
+        Assert.Equal("Сообщение", TestHost.TextAt(dialog + "/Header"));
+        Assert.StartsWith("Невозможно отправить сообщение.", TestHost.TextAt(dialog + "/Text"));
+        Host.Run("click " + dialog + "/ActionButton");
+        Assert.Null(EngineHost.Find(Chat));
+        Assert.Null(EngineHost.Find(dialog));
+        Assert.NotNull(EngineHost.Find("PopupManager/LoginFailPopup(Clone)"));
+    }
+
+    [Fact]
+    public void ThePhoneBackButtonClosesTheChatMarkingItRead()
     {
         TestHost.Start();
         Application.platform = RuntimePlatform.Android;
@@ -107,18 +125,9 @@ public class PopupsTests
         {
             Application.platform = RuntimePlatform.LinuxPlayer;
         }
-        Host.Run("send MESSAGES_COMMAND.SEND_MESSAGE_TO_USER {\"message\":\"\",\"isMyMsg\":true}");
-        Assert.Equal(2, Messages().Length);
-
         Host.Run("click " + Chat + "/Top/BackButton");
         Assert.Null(EngineHost.Find(Chat));
         Assert.Equal(new[] { "MARK_CONV_AS {\"userId\":7}", "COUNT_CONV_NEW {\"status\":1}" }, Requests(2));
-
-        const string dialog = "PopupManager/DialogWithActionPopup(Clone)";
-        Assert.Equal("Сообщение", TestHost.TextAt(dialog + "/Header"));
-        Assert.StartsWith("Невозможно отправить сообщение.", TestHost.TextAt(dialog + "/Text"));
-        Host.Run("click " + dialog + "/ActionButton");
-        Assert.Equal(0, EngineHost.Find("PopupManager").transform.childCount);
     }
 
     [Fact]
