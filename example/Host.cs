@@ -6,6 +6,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using DurakNetwork;
+using Mycom.Tracker.Unity;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using TrackingSystem;
 using UnityEngine;
@@ -19,6 +22,7 @@ public static class Host
 {
     public static GameServer server;
     static readonly Assembly game = typeof(DataScript).Assembly;
+    static int sentBefore, trackedEvents, trackedFlushes;
 
     /// <summary>A fresh start: no objects, a new server, the boot objects. Settings stay in the prefs file.</summary>
     public static void Start(bool debugBuild = false)
@@ -32,6 +36,9 @@ public static class Host
         }
         server = new GameServer();
         server.Start();
+        sentBefore = NetworkController.messagesSent;
+        trackedEvents = MyTracker.events.Count;
+        trackedFlushes = MyTracker.flushed.Count;
         DataScript.SaveString(DataScript.Keys.IP, "127.0.0.1:" + server.Port);
         EngineHost.sceneBuilder = BuildScene;
         Boot();
@@ -154,7 +161,23 @@ public static class Host
                 EngineHost.PointerUp(Find(rest));
                 return "";
             case "call":
-                return Call(Find(args[0]), tail);
+                return Call(args[0], tail);
+            case "popup":
+                string[] view = rest.Split(new[] { ' ' }, 2);
+                ((PopupView)JsonConvert.DeserializeObject(view.Length > 1 ? view[1] : "{}", game.GetType(view[0], true))).addToQueue();
+                EngineHost.Frame();
+                return "";
+            case "drop":
+                bool closed = false;
+                Callback onClosed = () => closed = true;
+                Messenger.AddListener(CONNECTION_EVENT.CONNECTION_CLOSED, onClosed);
+                server.DropClients();
+                EngineHost.RunUntil(() => closed);
+                Messenger.RemoveListener(CONNECTION_EVENT.CONNECTION_CLOSED, onClosed);
+                EngineHost.Frame();
+                return "";
+            case "tracked":
+                return Tracked();
             case "event":
                 NetworkController.Dispatch(ParseEnum(args[0]).GetEvent(), tail);
                 return "";
@@ -168,6 +191,7 @@ public static class Host
             case "dump":
                 return EngineHost.Dump(rest.Length > 0 ? rest : null);
             case "requests":
+                System.Threading.SpinWait.SpinUntil(() => server.Received.Count >= NetworkController.messagesSent - sentBefore, 5000);
                 StringBuilder sb = new StringBuilder();
                 foreach (var r in server.Received)
                 {
@@ -179,19 +203,69 @@ public static class Host
         }
     }
 
-    static string Call(GameObject go, string methodAndArg)
+    /// <summary>
+    /// Calls a public method of a component of the object at the path, or else a public static
+    /// method of the game's class of that name. ARG is one JSON value, or a JSON array of several;
+    /// each is read as its parameter's type (a string names a Sprite placeholder or an object's path).
+    /// </summary>
+    static string Call(string path, string methodAndArgs)
     {
-        string[] m = methodAndArg.Split(new[] { ' ' }, 2);
-        object[] arg = m.Length > 1 ? new[] { Newtonsoft.Json.JsonConvert.DeserializeObject(m[1]) } : new object[0];
-        foreach (Component c in go.GetComponents<Component>())
+        string[] m = methodAndArgs.Split(new[] { ' ' }, 2);
+        GameObject go = EngineHost.Find(path);
+        Type type = go == null ? game.GetTypes().FirstOrDefault(t => t.Name == path) : null;
+        if (go == null && type == null) return "error: no object or class " + path + "\n";
+        JToken arg = m.Length > 1 ? JToken.Parse(m[1]) : null;
+        var named = (go == null
+            ? type.GetMethods(BindingFlags.Public | BindingFlags.Static).Select(mi => (target: (object)null, mi))
+            : go.GetComponents<Component>().SelectMany(c => Methods(c.GetType()).Select(mi => (target: (object)c, mi))))
+            .Where(t => t.mi.Name == m[0]).ToList();
+        if (named.Count == 0) return "error: no method " + m[0] + " on " + path + "\n";
+        List<JToken> values = arg == null ? new List<JToken>() : new List<JToken> { arg };
+        if (arg is JArray several && !named.Any(t => t.mi.GetParameters().Length == 1 && TakesList(t.mi.GetParameters()[0].ParameterType)))
         {
-            if (c.GetType().GetMethod(m[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
-            {
-                object result = EngineHost.Call(c, m[0], arg);
-                EngineHost.Frame();
-                return result == null ? "" : Convert.ToString(result, CultureInfo.InvariantCulture) + "\n";
-            }
+            values = several.ToList();
         }
-        throw new ArgumentException("no method " + m[0] + " on " + EngineHost.PathOf(go));
+        var call = named.FirstOrDefault(t => t.mi.GetParameters().Length == values.Count);
+        if (call.mi == null) return "error: no " + m[0] + " with " + values.Count + " parameters on " + path + "\n";
+        object[] converted = values.Select((v, i) => Argument(v, call.mi.GetParameters()[i].ParameterType)).ToArray();
+        object result = null;
+        try { result = call.mi.Invoke(call.target, converted); }
+        catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        EngineHost.Frame();
+        return result == null ? "" : Convert.ToString(result, CultureInfo.InvariantCulture) + "\n";
+    }
+
+    /// <summary>A script's own methods and those of its base classes, private ones too (animation events).</summary>
+    static IEnumerable<MethodInfo> Methods(Type type)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return mi;
+        }
+    }
+
+    static bool TakesList(Type type)
+    {
+        return type != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(type);
+    }
+
+    static object Argument(JToken value, Type type)
+    {
+        if (value.Type == JTokenType.String && type == typeof(Sprite)) return Build.Sprite((string)value);
+        if (value.Type == JTokenType.String && type == typeof(GameObject)) return Find((string)value);
+        return value.ToObject(type);
+    }
+
+    /// <summary>The tracker's events (name and parameters) and flushes since the previous call.</summary>
+    static string Tracked()
+    {
+        StringBuilder sb = new StringBuilder();
+        for (int i = trackedEvents; i <= MyTracker.events.Count; i++)
+        {
+            for (; trackedFlushes < MyTracker.flushed.Count && MyTracker.flushed[trackedFlushes] <= i; trackedFlushes++) sb.Append("flush\n");
+            if (i < MyTracker.events.Count) sb.Append(MyTracker.events[i].Key).Append(' ').Append(JsonConvert.SerializeObject(MyTracker.events[i].Value)).Append('\n');
+        }
+        trackedEvents = MyTracker.events.Count;
+        return sb.ToString();
     }
 }

@@ -95,6 +95,7 @@ public class FpsController : MonoBehaviour {
     IEnumerator EndSceneLoadingIEnum() {
         yield return new WaitForSeconds(1);
 
+        lastInterval = Time.realtimeSinceStartup;
         sceneChanging = false;
         sceneChangingWaitCoroutine = null;
     }

@@ -8,7 +8,7 @@ using UnityEngine;
 public class QueueCoroutineManager
 {
     private static QueueCoroutineManager instance;
-    private CoroutineRunner runner;
+    private GameCoroutineRunner runner;
 
     public static QueueCoroutineManager Instance
     {
@@ -18,7 +18,7 @@ public class QueueCoroutineManager
             {
                 GameObject go = new GameObject("QueueCoroutineManager");
                 Object.DontDestroyOnLoad(go);
-                instance = new QueueCoroutineManager { runner = go.AddComponent<CoroutineRunner>() };
+                instance = new QueueCoroutineManager { runner = go.AddComponent<GameCoroutineRunner>() };
             }
             return instance;
         }

@@ -45,7 +45,6 @@ public class PlumbingTests
         TestHost.Start();
         GameObject screen = Build.Root("Screen");
         Button button = Build.Button(screen, "Button");
-        Build.Add<ClickSoundScript>(button.gameObject);
         Build.Done(screen);
         AudioSource source = Source();
 
@@ -126,6 +125,8 @@ public class PlumbingTests
         Assert.Equal(0, Frames());
         EngineHost.Advance(0.2f);
         Assert.True(Frames() > 0);
+        EngineHost.Advance(2);
+        Assert.Equal(30, float.Parse(fps.text), 0);
 
         TestHost.Start();
         Assert.False(EngineHost.Find("FpsCanvas/Fps").activeSelf);

@@ -24,6 +24,8 @@ namespace DurakNetwork
 
         /// <summary>How many server messages Update has handled, for a host that waits on one.</summary>
         public static int messagesHandled;
+        /// <summary>How many requests Send has written, for a host that waits until they arrived.</summary>
+        public static int messagesSent;
 
         private static Dictionary<int, Enum> commands;
         private static readonly MethodInfo broadcastAs = typeof(NetworkController).GetMethod("BroadcastAs", BindingFlags.NonPublic | BindingFlags.Static);
@@ -90,6 +92,7 @@ namespace DurakNetwork
                 lock (net.writeLock)
                 {
                     net.writer.WriteLine(line);
+                    messagesSent++;
                 }
             }
             catch (Exception e)

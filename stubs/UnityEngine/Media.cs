@@ -3,6 +3,7 @@
 // an animation plays for its clip's length (none: one frame) and records what was played.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -31,15 +32,25 @@ namespace UnityEngine
         public static float volume = 1f;
     }
 
-    public class AudioSource : Behaviour, EngineHost.ITicking
+    public class AudioSource : Behaviour, EngineHost.ITicking, EngineHost.IShows
     {
         public AudioClip clip;
         public bool loop;
         public bool mute;
         public bool isPlaying { get; private set; }
         float left;
+        int shownOneShots;
         /// <summary>Every clip played with PlayOneShot, in order.</summary>
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
+
+        /// <summary>The playing clip, mute, and the one-shots played since the previous dump.</summary>
+        string EngineHost.IShows.Shows()
+        {
+            string shows = (isPlaying ? " clip=" + clip.name + (loop ? " loop" : "") : "") + (mute ? " mute" : "");
+            if (oneShots.Count > shownOneShots) shows += " oneShots=" + string.Join(",", oneShots.Skip(shownOneShots).Select(c => c.name));
+            shownOneShots = oneShots.Count;
+            return shows;
+        }
 
         public void Play() { isPlaying = clip != null; left = clip == null ? 0 : clip.length; }
         public void Stop() { isPlaying = false; }
