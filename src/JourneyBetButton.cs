@@ -19,7 +19,12 @@ public class JourneyBetButton : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
 	public void setButtonInteractable(bool interactable) {
 		button.interactable = interactable;
-		if(!interactable) {
+	}
+
+	void Update() {
+		// Turning the button off ends the hold from the next frame, so that the checker a click
+		// starts sees it pressed and can clear itself in JourneySlotsBet.
+		if(!button.interactable) {
 			pressed = false;
 		}
 	}

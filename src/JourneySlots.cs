@@ -76,6 +76,7 @@ public class JourneySlots : MonoBehaviour {
 		Messenger.AddListener(CONNECTION_EVENT.CONNECTION_CLOSED, OnDisconnect, gameObject);
 		Messenger<JourneySlotsView>.AddListener(JOURNEY_COMMAND.JOURNEY_GET_SLOTS, SetItems, gameObject);
 		Messenger<JourneySlotsView>.AddListener(JOURNEY_COMMAND.JOURNEY_SLOTS_SPIN, SetItems, gameObject);
+		Messenger.AddListener(POPUP_EVENT.ON_BACK_BUTTON_PRESSED, delegate { if(gameObject.activeInHierarchy) onBackButton(); }, gameObject);
 
 		CloseButton.onClick.RemoveAllListeners();
 		CloseButton.onClick.AddListener(Close);

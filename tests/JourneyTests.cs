@@ -88,6 +88,18 @@ public class JourneyTests
     }
 
     [Fact]
+    public void HoldingRepeatsAfterATapReachedTheTop()
+    {
+        Open(",'currentBet':500");
+        EngineHost.Click(Go("Bet/Higher"));
+        EngineHost.Frame(1);
+        EngineHost.PointerDown(Go("Bet/Lower"));
+        EngineHost.Advance(0.9f);
+        EngineHost.PointerUp(Go("Bet/Lower"));
+        Assert.Equal("20", Text("Bet/Text"));
+    }
+
+    [Fact]
     public void SpinDeductsTheBetStopsTheReelsOnTheRewardAndShowsTheWin()
     {
         Open();
@@ -198,20 +210,24 @@ public class JourneyTests
         Assert.Equal("1,500", Text("PayTable/Symbol0/Prize"));
         Assert.Equal("seven", Go("PayTable/Symbol0").GetComponent<Image>().sprite.name);
         Assert.False(Go("PayTable/Symbol1").activeSelf);
-        Host.Run("call Journey/Slots onBackButton");
+        Host.Run("call PopupManager BackAction");
         Assert.False(Go("PayTable").activeSelf);
 
         EngineHost.Click(Go("QuestInfoButton"));
         Assert.Equal("Собери", Text("QuestInfo/Description"));
-        Host.Run("call Journey/Slots onBackButton");
+        Host.Run("call PopupManager BackAction");
         Assert.False(Go("QuestInfo").activeSelf);
         Assert.Empty(Triggers());
 
-        Host.Run("call Journey/Slots onBackButton");
+        Host.Run("call PopupManager BackAction");
         Assert.Equal(new[] { "CloseSlots" }, Triggers());
         Assert.Equal(1, Requests(JOURNEY_COMMAND.GET_JOURNEY));
         Host.server.DropClients();
         Assert.True(EngineHost.RunUntil(() => Triggers().Count == 2));
+        // A closed screen leaves the back key alone.
+        Host.Run("call Journey/Slots OnSlotsClosed");
+        Host.Run("call PopupManager BackAction");
+        Assert.Equal(2, Triggers().Count);
     }
 
     [Fact]
