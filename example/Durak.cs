@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,7 +13,6 @@ public static partial class Scenes
         Build.Add<DurakController>(table);
         Build.Add<CardsController>(table);
         Build.Add<InGameActionsController>(table);
-        Build.Add<DurakTurn>(table);
         Build.Add<MovingCardsContainer>(table, "MovementCards", Build.Go("MovingCards", table).transform);
         GameObject target = Build.Go("Target", table);
         target.transform.localPosition = new Vector3(300, 200, 0);
@@ -97,23 +94,6 @@ public static partial class Scenes
         Build.Text(price, "Text");
         price.SetActive(false);
         return price;
-    }
-
-    /// <summary>
-    /// The host's stand-in for the table's game messages, which this client does not hold: sets
-    /// the game's state, then hands the player's actions to the bottom panel.
-    /// </summary>
-    public class DurakTurn : MonoBehaviour
-    {
-        public void Turn(JObject turn)
-        {
-            DurakController.instance.startGame = (bool?)turn["startGame"] ?? false;
-            DurakController.instance.CurrentGameState = turn["state"] == null ? 0 : turn["state"].ToObject<GAME_STATE>();
-            InGameActionsController.instance.IsIdiot = (bool?)turn["isIdiot"] ?? false;
-            GetComponentInChildren<DurakBottomPanel>().InitUserActions(turn["actions"].ToObject<List<USER_ACTION>>(),
-                (int?)turn["timer"] ?? 0, (int?)turn["leftTimer"] ?? 0, (bool?)turn["isTarget"] ?? false,
-                (bool?)turn["canBackCard"] ?? false, (bool?)turn["canTakeIdiotHelp"] ?? false);
-        }
     }
 }
 

@@ -2,7 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// The card table's game: whether it has started, its phase, whether the player has played out
-/// all cards, and the player's end-of-turn requests.
+/// all cards, and the player's end-of-turn requests. The server's USER_TURN sets the game's state
+/// and hands the player's actions to the table's bottom panel; a new game (SET_DEFAULT_GAME)
+/// clears the played-out flag.
 /// </summary>
 public class DurakController : MonoBehaviour
 {
@@ -15,6 +17,21 @@ public class DurakController : MonoBehaviour
     void Awake()
     {
         instance = this;
+        Messenger<UserTurnView>.AddListener(DURAK_COMMAND.USER_TURN, InitUserTurn, gameObject);
+        Messenger.AddListener(DURAK_EVENT.SET_DEFAULT_GAME, SetDefaultGame, gameObject);
+    }
+
+    private void InitUserTurn(UserTurnView turn)
+    {
+        startGame = turn.startGame;
+        CurrentGameState = turn.state;
+        InGameActionsController.instance.IsIdiot = turn.isIdiot;
+        GetComponentInChildren<DurakBottomPanel>().InitUserActions(turn.actions, turn.timer, turn.leftTimer, turn.isTarget, turn.canBackCard, turn.canTakeIdiotHelp);
+    }
+
+    private void SetDefaultGame()
+    {
+        SetIsEmptyCards(false);
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ public class DurakTests
     static void StartTable() { TestHost.Start(); Host.Run("scene DURAK"); }
     static void Click(string name) => Host.Run("click " + Panel + name);
     static Button Btn(string name) => Get<Button>(Panel + name);
-    static void Turn(string json) => Host.Run("call DurakTable Turn " + json);
+    static void Turn(string json) => Host.Run("send DURAK_COMMAND.USER_TURN " + json);
     static GameObject Find(string path) => EngineHost.Find(path);
     static T Get<T>(string path) => EngineHost.Find(path).GetComponent<T>();
     static Card CardOf(GameObject go) => CardManager.getInstance().getInstantinatedCard(go.GetInstanceID());
@@ -59,6 +59,17 @@ public class DurakTests
         Turn("{actions:['SKIP'],startGame:true,timer:400,leftTimer:80}");
         Assert.True(TimerEnds());
         Assert.Equal(vibrations + 1, Handheld.vibrations);
+    }
+
+    [Fact]
+    public void ANewGameAfterThePlayedOutHandShowsTheTurnTimerAgain()
+    {
+        StartTable();
+        Turn("{actions:['EMPTY_CARD'],startGame:true}");
+        Host.Run("event DURAK_EVENT.SET_DEFAULT_GAME");
+        Turn("{actions:['SKIP'],startGame:true,timer:20000,leftTimer:5000}");
+        Assert.Equal("progress_attack", Get<Image>(Panel + "Timer").sprite.name);
+        Assert.InRange(Get<Slider>(Panel + "Timer/Progress").value, 0.24f, 0.25f);
     }
 
     [Fact]
