@@ -48,6 +48,8 @@ namespace DurakNetwork
             {
                 int colon = address.LastIndexOf(':');
                 client = new TcpClient();
+                // Each line goes out at once, not held back until the server acknowledges the last one.
+                client.NoDelay = true;
                 client.Connect(address.Substring(0, colon), int.Parse(address.Substring(colon + 1)));
                 writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
                 StreamReader reader = new StreamReader(client.GetStream(), new UTF8Encoding(false));
