@@ -204,8 +204,8 @@ public static class Host
     }
 
     /// <summary>
-    /// Calls a public method of a component of the object at the path, or else a public static
-    /// method of the game's class of that name. ARG is one JSON value, or a JSON array of several;
+    /// Calls a method of a component of the object at the path (private ones too: animation
+    /// events), or else a public static method of the game's class of that name. ARG is one JSON value, or a JSON array of several;
     /// each is read as its parameter's type (a string names a Sprite placeholder or an object's path).
     /// </summary>
     static string Call(string path, string methodAndArgs)
