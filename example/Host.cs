@@ -163,8 +163,7 @@ public static class Host
             case "call":
                 return Call(args[0], tail);
             case "popup":
-                string[] view = rest.Split(new[] { ' ' }, 2);
-                ((PopupView)JsonConvert.DeserializeObject(view.Length > 1 ? view[1] : "{}", game.GetType(view[0], true))).addToQueue();
+                ((PopupView)JsonConvert.DeserializeObject(tail ?? "{}", game.GetType(args[0], true))).addToQueue();
                 EngineHost.Frame();
                 return "";
             case "drop":
@@ -205,8 +204,9 @@ public static class Host
 
     /// <summary>
     /// Calls a method of a component of the object at the path (private ones too: animation
-    /// events), or else a public static method of the game's class of that name. ARG is one JSON value, or a JSON array of several;
-    /// each is read as its parameter's type (a string names a Sprite placeholder or an object's path).
+    /// events), or else a public static method of the game's class of that name. ARG is one JSON
+    /// value, or a JSON array of several; each is read as its parameter's type (a string names a
+    /// Sprite placeholder or an object's path).
     /// </summary>
     static string Call(string path, string methodAndArgs)
     {
