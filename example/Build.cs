@@ -68,13 +68,19 @@ public static class Build
         return Add<Image>(Go(name, parent));
     }
 
-    /// <summary>A button with an image, the click sound and, when a label is given, a child "Text".</summary>
-    public static Button Button(GameObject parent, string name, string label = null)
+    /// <summary>
+    /// A button with an image, the click sound (unless its own code plays it) and, when a label is
+    /// given, a child "Text".
+    /// </summary>
+    public static Button Button(GameObject parent, string name, string label = null, bool clickSound = true)
     {
         GameObject go = Go(name, parent);
         Add<Image>(go);
         Button b = Add<Button>(go);
-        Add<ClickSoundScript>(go);
+        if (clickSound)
+        {
+            Add<ClickSoundScript>(go);
+        }
         if (label != null)
         {
             Text(go, "Text", label);

@@ -47,8 +47,8 @@ public static partial class Scenes
             "locker", Build.Go("Locker", vault), "fillAnim", Build.Add<Animation>(vault, "clip", new AnimationClip { name = "Fill", length = 1 }));
         GameObject bet = Build.Go("Bet", slots);
         Build.Add<JourneySlotsBet>(bet, "betText", Build.Text(bet, "Text"),
-            "HigherBetButton", Build.Add<JourneyBetButton>(Build.Button(bet, "Higher", "+").gameObject),
-            "LowerBetButton", Build.Add<JourneyBetButton>(Build.Button(bet, "Lower", "-").gameObject));
+            "HigherBetButton", Build.Add<JourneyBetButton>(Build.Button(bet, "Higher", "+", false).gameObject),
+            "LowerBetButton", Build.Add<JourneyBetButton>(Build.Button(bet, "Lower", "-", false).gameObject));
         GameObject lines = Build.Go("Lines", slots);
         List<GameObject> lineObjects = new List<GameObject>();
         for (int i = 0; i < 5; i++)

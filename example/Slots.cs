@@ -45,7 +45,7 @@ public static partial class Scenes
         Image playLocker = Build.Image(play.gameObject, "Locker");
         playLocker.sprite = Build.Sprite("play_lock");
         Button buy = Build.Button(root, "BuySpinsButton");
-        Build.Add<SlotsController>(root, "upgradeButton", Build.Button(root, "UpgradeButton"), "closeButton", Build.Button(root, "CloseButton"),
+        Build.Add<SlotsController>(root, "upgradeButton", Build.Button(root, "UpgradeButton", null, false), "closeButton", Build.Button(root, "CloseButton"),
             "playButton", play, "buyExtraSpinsButton", buy, "playButtonLocker", playLocker,
             "availableText", Build.Text(play.gameObject, "Spins"), "SpinReward", reward, "UpgradePointsText", Build.Text(root, "UpgradePoints"),
             "ExtraSpinsPriceText", Build.Text(buy.gameObject, "Price"), "wheelsLocker", wheelsLocker, "wheelsLockerAnim", lockerAnim,

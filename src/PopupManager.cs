@@ -21,6 +21,8 @@ public class PopupManager : MonoBehaviour
 
     private readonly Queue<PopupView> queue = new Queue<PopupView>();
     private GameObject current;
+    /// <summary>Dialogs shown over the current popup, the last on top.</summary>
+    private readonly List<GameObject> over = new List<GameObject>();
 
     private void Awake()
     {
@@ -82,6 +84,10 @@ public class PopupManager : MonoBehaviour
         {
             current = popup;
         }
+        else
+        {
+            over.Add(popup);
+        }
         popup.GetComponent<IPopup>().Init(view);
     }
 
@@ -113,11 +119,18 @@ public class PopupManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The back key: closes the current popup, or tells the screen when none is open.
+    /// The back key: closes the dialog shown over the current popup, else the current popup, or
+    /// tells the screen when none is open.
     /// </summary>
     public void BackAction()
     {
-        if (current != null)
+        over.RemoveAll(p => p == null);
+        if (over.Count > 0)
+        {
+            Destroy(over[over.Count - 1]);
+            over.RemoveAt(over.Count - 1);
+        }
+        else if (current != null)
         {
             DestroyPopup();
         }

@@ -73,6 +73,7 @@ public class JourneyTests
         Messenger<int>.AddListener(JOURNEY_EVENT.JOURNEY_SLOTS_BET_CHANGED, bets.Add, Go(""));
         EngineHost.Click(Go("Bet/Lower"));
         Assert.Equal("50", Text("Bet/Text"));
+        Assert.Single(EngineHost.Find("Audio").GetComponent<AudioSource>().oneShots, c => c == AudioScript.Instance.ButtonClick);
 
         EngineHost.PointerDown(Go("Bet/Lower"));
         EngineHost.Advance(1f);

@@ -58,6 +58,14 @@ public class NetworkTests : IDisposable
         Assert.True(EngineHost.RunUntil(() => closed > 0));
         EngineHost.Frame(3);
         Assert.Equal(1, closed);
+
+        // The link comes back by itself, and each loss is told once.
+        server.Send((int)USER_COMMAND.LOGIN_SUCCESS, null);
+        Assert.True(EngineHost.RunUntil(() => logins == 2));
+        server.DropClients();
+        Assert.True(EngineHost.RunUntil(() => closed == 2));
+        EngineHost.Frame(3);
+        Assert.Equal(2, closed);
     }
 
     [Fact]

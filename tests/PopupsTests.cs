@@ -113,6 +113,20 @@ public class PopupsTests
     }
 
     [Fact]
+    public void TheBackKeyClosesTheDialogOverTheChatBeforeTheChat()
+    {
+        TestHost.Start();
+        Host.Run(Conversation);
+        Host.Run("send MESSAGES_COMMAND.SEND_MESSAGE_TO_USER {\"message\":\"\",\"isMyMsg\":true}");
+        Host.Run("call PopupManager BackAction");
+        EngineHost.Frame();
+        Assert.Null(EngineHost.Find("PopupManager/DialogWithActionPopup(Clone)"));
+        Assert.NotNull(EngineHost.Find(Chat));
+        Host.Run("call PopupManager BackAction");
+        Assert.Null(EngineHost.Find(Chat));
+    }
+
+    [Fact]
     public void ThePhoneBackButtonClosesTheChatMarkingItRead()
     {
         TestHost.Start();

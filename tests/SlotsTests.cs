@@ -140,7 +140,7 @@ public class SlotsTests
         Host.Run("click Slots/PlayButton");
         Assert.True(WaitFor(MINI_GAMES_COMMAND.SPIN_SLOT));
 
-        Host.Run("event CONNECTION_EVENT.CONNECTION_CLOSED");
+        Host.Run("drop");
         Assert.Equal(1, clicksUnblocked);
         EngineHost.Advance(1);
         Assert.All(Go("Reels").GetComponentsInChildren<SlotsReel>(), r => Assert.False((bool)EngineHost.GetField(r, "spinning")));
@@ -161,6 +161,7 @@ public class SlotsTests
     {
         Open(View(1));
         Host.Run("click Slots/UpgradeButton");
+        Assert.Single(EngineHost.Find("Audio").GetComponent<AudioSource>().oneShots, c => c == AudioScript.Instance.ButtonClick);
         Host.Run("click Slots/BuySpinsButton");
         Assert.True(WaitFor(MINI_GAMES_COMMAND.BUY_SLOT_SPIN));
         Assert.Equal(1, Requests(MINI_GAMES_COMMAND.SLOT_ITEM_INFO));

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -16,7 +17,8 @@ namespace DurakNetwork
     /// The connection to the game's server: one JSON object a line, {"command": N, "data": ...}.
     /// A background thread only reads lines into a queue; Update turns each into the data type of
     /// the listeners of its command's enum member and broadcasts it, and broadcasts
-    /// CONNECTION_EVENT.CONNECTION_CLOSED once when the link drops.
+    /// CONNECTION_EVENT.CONNECTION_CLOSED once when the link drops, then connects again to the
+    /// address of DataScript.Keys.IP, trying every RetrySeconds while the server cannot be reached.
     /// </summary>
     public class NetworkController : MonoBehaviour
     {
@@ -27,44 +29,74 @@ namespace DurakNetwork
         /// <summary>How many requests Send has written, for a host that waits until they arrived.</summary>
         public static int messagesSent;
 
+        private const float RetrySeconds = 1f;
+
         private static Dictionary<int, Enum> commands;
         private static readonly MethodInfo broadcastAs = typeof(NetworkController).GetMethod("BroadcastAs", BindingFlags.NonPublic | BindingFlags.Static);
 
         private readonly ConcurrentQueue<string> incoming = new ConcurrentQueue<string>();
         private readonly object writeLock = new object();
-        private TcpClient client;
+        private volatile TcpClient client;
         private StreamWriter writer;
         private volatile bool linkLost;
         private bool closedBroadcast;
+        private Task<TcpClient> reconnect;
+        private float retryAt;
+        private bool retryWarned;
 
         private void Awake()
         {
             Instance = this;
             DontDestroyOnLoad(gameObject);
-            Connect(DataScript.GetString(DataScript.Keys.IP));
-        }
-
-        private void Connect(string address)
-        {
+            string address = DataScript.GetString(DataScript.Keys.IP);
             try
             {
-                int colon = address.LastIndexOf(':');
-                client = new TcpClient();
-                // Each line goes out at once, not held back until the server acknowledges the last one.
-                client.NoDelay = true;
-                client.Connect(address.Substring(0, colon), int.Parse(address.Substring(colon + 1)));
-                writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
-                StreamReader reader = new StreamReader(client.GetStream(), new UTF8Encoding(false));
-                new Thread(() => ReadLoop(reader)) { IsBackground = true, Name = "NetworkController reader" }.Start();
+                Attach(Open(address));
             }
             catch (Exception e)
             {
                 Debug.LogWarning("NetworkController >> cannot connect to '" + address + "': " + e.Message);
+                retryWarned = true;
                 linkLost = true;
             }
         }
 
-        private void ReadLoop(StreamReader reader)
+        private static TcpClient Open(string address)
+        {
+            int colon = address.LastIndexOf(':');
+            TcpClient opened = new TcpClient();
+            // Each line goes out at once, not held back until the server acknowledges the last one.
+            opened.NoDelay = true;
+            try
+            {
+                opened.Connect(address.Substring(0, colon), int.Parse(address.Substring(colon + 1)));
+            }
+            catch (Exception)
+            {
+                opened.Close();
+                throw;
+            }
+            return opened;
+        }
+
+        /// <summary>Makes the connected client the link: closes the lost one and reads the new one.</summary>
+        private void Attach(TcpClient opened)
+        {
+            TcpClient lost = client;
+            client = opened;
+            if (lost != null)
+            {
+                lost.Close();
+            }
+            writer = new StreamWriter(opened.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            StreamReader reader = new StreamReader(opened.GetStream(), new UTF8Encoding(false));
+            linkLost = false;
+            closedBroadcast = false;
+            retryWarned = false;
+            new Thread(() => ReadLoop(opened, reader)) { IsBackground = true, Name = "NetworkController reader" }.Start();
+        }
+
+        private void ReadLoop(TcpClient own, StreamReader reader)
         {
             try
             {
@@ -77,7 +109,11 @@ namespace DurakNetwork
             catch (Exception)
             {
             }
-            linkLost = true;
+            // A link already replaced by a newer one is not lost.
+            if (own == client)
+            {
+                linkLost = true;
+            }
         }
 
         public static void Send(Enum command, object data = null)
@@ -122,7 +158,31 @@ namespace DurakNetwork
             if (linkLost && !closedBroadcast)
             {
                 closedBroadcast = true;
+                retryAt = Time.realtimeSinceStartup + RetrySeconds;
                 Messenger.Broadcast(CONNECTION_EVENT.CONNECTION_CLOSED);
+            }
+            if (reconnect != null && reconnect.IsCompleted)
+            {
+                if (reconnect.IsFaulted)
+                {
+                    if (!retryWarned)
+                    {
+                        retryWarned = true;
+                        Debug.LogWarning("NetworkController >> cannot connect again, still trying: " + reconnect.Exception.GetBaseException().Message);
+                    }
+                }
+                else
+                {
+                    Attach(reconnect.Result);
+                }
+                reconnect = null;
+            }
+            else if (linkLost && reconnect == null && Time.realtimeSinceStartup >= retryAt)
+            {
+                retryAt = Time.realtimeSinceStartup + RetrySeconds;
+                string address = DataScript.GetString(DataScript.Keys.IP);
+                // On a thread of its own, so the attempt does not wait for a free pool thread.
+                reconnect = Task.Factory.StartNew(() => Open(address), TaskCreationOptions.LongRunning);
             }
         }
 
@@ -206,6 +266,10 @@ namespace DurakNetwork
             if (client != null)
             {
                 client.Close();
+            }
+            if (reconnect != null)
+            {
+                reconnect.ContinueWith(t => t.Result.Close(), TaskContinuationOptions.OnlyOnRanToCompletion);
             }
         }
     }
