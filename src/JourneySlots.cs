@@ -170,6 +170,9 @@ public class JourneySlots : MonoBehaviour {
 			Bet.disableButtons();
 		}
 
+		// Set before a still held play button can start the next spin below.
+		slotSpinClip = new AudioBundle(view.spinAudioUrl);
+
 		// While the vault animation plays, the level progress animation is skipped. vaultAnim
 		// stays true until OnVaultAnim, which holds back the next UpdateData.
 		vaultAnim = vaultQuest.SetItems(view.vaultQuest, delegate {
@@ -229,7 +232,6 @@ public class JourneySlots : MonoBehaviour {
 				}
 			}
 		}
-		slotSpinClip = new AudioBundle(view.spinAudioUrl);
 		yield break;
 	}
 

@@ -62,5 +62,7 @@ public class JourneySlotsChain : MonoBehaviour {
 			currentImage.color = new Color(1, 1, 1, currA);
 			yield return null;
 		}
+		// currentImage takes the sprite faded in, so the next fade starts from what is shown.
+		SetSpriteInstant();
 	}
 }

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Pointer down spins immediately. pressed stays true only while the press is held past 1 s, and
-/// JourneySlots reads that flag to chain spins.
+/// Pointer down spins immediately. pressed stays true only while the press is held past 1 s, until
+/// it is released, and JourneySlots reads that flag to chain spins.
 /// </summary>
 public class JourneySlotsPlayButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
 	public bool pressed;
@@ -36,6 +36,8 @@ public class JourneySlotsPlayButton : MonoBehaviour, IPointerDownHandler, IPoint
 		released = false;
 		pressed = false;
 		swipeArea.setOnDrag(onSwipeAreaDrag);
+		// The plain image until the first fade picks one, so a press before that can tint it.
+		targetGraphic = basicImage;
 	}
 
 	/// <summary>
@@ -67,6 +69,11 @@ public class JourneySlotsPlayButton : MonoBehaviour, IPointerDownHandler, IPoint
 
 	public void OnPointerUp(PointerEventData eventData) {
 		released = true;
+		// After a hold past 1 s the checker has ended, so the release ends the hold here.
+		if(checkButton == null) {
+			targetGraphic.color = new Color(1f, 1f, 1f, 1f);
+			pressed = false;
+		}
 	}
 
 	public void setListener(System.Action call) {

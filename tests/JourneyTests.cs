@@ -55,7 +55,12 @@ public class JourneyTests
         Assert.Equal(30, Go("LevelProgress").GetComponent<Slider>().value);
         Transform sectors = Go("Reels/Reel2/Sectors").transform;
         Assert.Equal(new[] { "cherry", "bell", "seven", "bar" }, Enumerable.Range(0, 4).Select(i => sectors.GetChild(i).GetComponent<Image>().sprite.name));
-        Assert.Equal("chains1", Go("Reels/Reel0/Chains").transform.GetChild(0).Find("Current").GetComponent<Image>().sprite.name);
+        Image chain = Go("Reels/Reel0/Chains").transform.GetChild(0).Find("Current").GetComponent<Image>();
+        Assert.Equal("chains1", chain.sprite.name);
+        // A new count fades in, then stays on Current, where the next fade starts from.
+        Send("JOURNEY_GET_SLOTS", ",'reels':[" + ReelJson.Replace("'chains':1", "'chains':2") + "," + ReelJson + "," + ReelJson + "]");
+        EngineHost.Advance(1);
+        Assert.Equal(("chains2", 1f), (chain.sprite.name, chain.color.a));
 
         Send("JOURNEY_GET_SLOTS", ",'levelQuestTimeLeft':61000");
         Assert.Equal("00:01:01", Text("LevelQuestTimer"));
@@ -143,13 +148,22 @@ public class JourneyTests
     }
 
     [Fact]
-    public void HeldPlayChainsTheNextSpinAndALongSwipeDownSpins()
+    public void HeldPlayChainsTheNextSpinUntilReleasedAndALongSwipeDownSpins()
     {
-        Open();
+        const string reward = ",'spinReward':{'winSectorIds':[0,0,0],'lines':[],'winSectors':[]}";
+        TestHost.Start();
+        Host.Run("scene JOURNEY");
+        // Held while the first data loads: the spin starts, with its sound, once the data is shown.
+        Host.Run("send JOURNEY_COMMAND.JOURNEY_GET_SLOTS " + View().Replace('\'', '"'));
         EngineHost.PointerDown(Go("PlayButton"));
         EngineHost.Advance(1.2f);
+        Assert.Equal(1, Requests(JOURNEY_COMMAND.JOURNEY_SLOTS_SPIN));
+        Assert.Equal("spin", EngineHost.Find("Audio").GetComponent<AudioSource>().clip.name);
+        Send("JOURNEY_SLOTS_SPIN", reward);
+        EngineHost.Advance(5f);
+        Assert.Equal(2, Requests(JOURNEY_COMMAND.JOURNEY_SLOTS_SPIN));
         EngineHost.PointerUp(Go("PlayButton"));
-        Send("JOURNEY_SLOTS_SPIN", ",'spinReward':{'winSectorIds':[0,0,0],'lines':[],'winSectors':[]}");
+        Send("JOURNEY_SLOTS_SPIN", reward);
         EngineHost.Advance(5f);
         Assert.Equal(2, Requests(JOURNEY_COMMAND.JOURNEY_SLOTS_SPIN));
 
