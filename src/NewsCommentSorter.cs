@@ -192,8 +192,8 @@ public class NewsCommentSorter
         }
         else if (commentsCount == 1)
         {
-            newestCommentId = 0;
-            oldestCommentId = 0;
+            newestCommentId = comments[0].commentIndex;
+            oldestCommentId = comments[0].commentIndex;
         }
         else
         {

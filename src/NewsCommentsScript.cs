@@ -54,11 +54,14 @@ public class NewsCommentsScript : MonoBehaviour
             placeholder.enabled   = false;
             myCommentText.Select();
         });
-        // The draft is kept in the response so InitComments restores it next time. This needs
-        // InitComments to have run, since initialCommentResponse is dereferenced here.
+        // The draft is kept in the response so InitComments restores it next time; with no
+        // response (InitComments not run, or run with null) it is not kept.
         myCommentText.onEndEdit.AddListener((string a) =>
         {
-            initialCommentResponse.myCommentText = myCommentText.text;
+            if (initialCommentResponse != null)
+            {
+                initialCommentResponse.myCommentText = myCommentText.text;
+            }
             myCommentText.enabled                = false;
             placeholder.enabled                  = true;
         });
@@ -108,8 +111,8 @@ public class NewsCommentsScript : MonoBehaviour
 
     /// <summary>
     /// The smaller of the first and last index becomes oldest, so either list order works: [7,8,9]
-    /// and [9,8,7] both give oldest 7 and newest 9. A single preview sets both to 0 whatever its
-    /// index. An empty list sets both to -1, which hides the previous-comments button.
+    /// and [9,8,7] both give oldest 7 and newest 9. A single preview sets both to its index. An
+    /// empty list sets both to -1, which hides the previous-comments button.
     /// </summary>
     private void InitCommentIds(List<NewsCommentsItemPreview> comments)
     {
@@ -130,8 +133,8 @@ public class NewsCommentsScript : MonoBehaviour
         }
         else if (previewCount == 1)
         {
-            newestCommentId = 0;
-            oldestCommentId = 0;
+            newestCommentId = comments[0].commentIndex;
+            oldestCommentId = comments[0].commentIndex;
         }
         else
         {
@@ -538,7 +541,7 @@ public class NewsCommentsScript : MonoBehaviour
 
     /// <summary>
     /// Destroy is deferred, so childCount and GetChild(i) stay valid through the loop. The children
-    /// still count until the end of the frame.
+    /// are then detached, so they no longer count while they wait for the end of the frame.
     /// </summary>
     private void ClearContainer()
     {
@@ -547,6 +550,7 @@ public class NewsCommentsScript : MonoBehaviour
         {
             Destroy(container.GetChild(i).gameObject);
         }
+        container.DetachChildren();
     }
 
     public void OnEditCommentText(string value)

@@ -76,8 +76,14 @@ public class NewsPreviewScript : MonoBehaviour
             header.text = preview.topic;
             string txt = preview.previewText;
             // Turns escape sequences such as \n in the stored text into real characters before
-            // TextMeshPro shows it.
-            txt = Regex.Unescape(txt);
+            // TextMeshPro shows it. A text with a backslash that starts no escape is shown as stored.
+            try
+            {
+                txt = Regex.Unescape(txt);
+            }
+            catch (System.ArgumentException)
+            {
+            }
             tmpText.text = txt;
             if (preview.comments != null)
             {

@@ -138,7 +138,7 @@ public class NewsScrollTest : MonoBehaviour
         /// <summary>
         /// Waits three frames so the bound content can lay out, then enables the ContentSizeFitter
         /// if it is off. It waits three more frames so the fitter can resize the root, then passes
-        /// the measured height to the adapter.
+        /// the measured height to the adapter and turns the fitter off.
         /// </summary>
         IEnumerator UpdateHeight(RectTransform rt)
         {
@@ -146,7 +146,6 @@ public class NewsScrollTest : MonoBehaviour
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
             ContentSizeFitter fitter = rt.GetComponent<ContentSizeFitter>();
-            var vh = GetItemViewsHolderIfVisible(rt);
 
 
             if (fitter != null && !fitter.IsActive())
@@ -159,10 +158,18 @@ public class NewsScrollTest : MonoBehaviour
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
 
-            Debug.LogWarning("rt.rect.height " + rt.rect.height);
-            float newHeight = RequestChangeItemSizeAndUpdateLayout(vh, rt.rect.height, false);
+            // Looked up after the wait: an item scrolled out of view meanwhile is measured when it
+            // is shown again.
+            var vh = GetItemViewsHolderIfVisible(rt);
+            if (vh != null)
+            {
+                Debug.LogWarning("rt.rect.height " + rt.rect.height);
+                float newHeight = RequestChangeItemSizeAndUpdateLayout(vh, rt.rect.height, false);
+                // The height is measured, so the adapter controls it again.
+                vh.ContentFitPending = false;
  
-            Debug.LogWarning("newHeight " + newHeight +" " + rt.rect.height);
+                Debug.LogWarning("newHeight " + newHeight +" " + rt.rect.height);
+            }
         }
 
 		// This is called anytime a previously invisible item become visible, or after it's created, or when anything that requires a refresh happens

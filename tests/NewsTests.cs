@@ -19,8 +19,8 @@ public class NewsTests
         "{'newsId':" + newsId + ",'canVote':" + (canVote ? "true" : "false") + ",'votesCount':" + votes + ",'options':["
         + string.Join(",", percents.Select((p, i) => "{'index':" + i + ",'text':'o" + i + "','percent':" + p + ",'votesCount':" + p / 10 + "}")) + "]}";
 
-    static string Item(int id, string comments = null, string poll = null) =>
-        "{'id':" + id + ",'topic':'News " + id + "','previewText':'a\\\\nb'"
+    static string Item(int id, string comments = null, string poll = null, string text = "a\\\\nb") =>
+        "{'id':" + id + ",'topic':'News " + id + "','previewText':'" + text + "'"
         + (comments == null ? "" : ",'comments':" + comments) + (poll == null ? "" : ",'interview':" + poll) + "}";
 
     static void Open(params string[] items)
@@ -66,6 +66,11 @@ public class NewsTests
         Assert.Equal(new[] { "n4", "n5", "n6" }, Names(0));
         Assert.Equal(new[] { "o0", "o1" }, Part(0, "Interview/Container").Cast<Transform>().Select(TextOf));
         Assert.False(Part(2, "Comments").gameObject.activeSelf || Part(2, "Interview").gameObject.activeSelf);
+
+        // A backslash that starts no escape is shown as it is, and the entry is set up.
+        Open(Item(10, Comments(10, 1, 0), null, "b\\\\q"));
+        Assert.Equal("b\\q", TextOf(Items()[0].Find("Text")));
+        Assert.Equal(new[] { "n0" }, Names(0));
     }
 
     [Fact]
@@ -93,6 +98,14 @@ public class NewsTests
         Click(0, "Comments/NextComments");
         Assert.Equal(9, Names(0).Length);
         Assert.Single(Sent(SUPPORT_COMMAND.GET_COMMENTS, 2));
+
+        // A single comment above index 0 pages the older ones before it.
+        Open(Item(14, Comments(14, 6, 5)));
+        Assert.Equal("ПРЕДЫДУЩИЕ 5 КОММЕНТАРИЕВ", TextOf(Part(0, "Comments/NextComments")));
+        Send(SUPPORT_COMMAND.GET_COMMENTS, Comments(14, 6, 0, 1, 2, 3, 4), "reply");
+        Click(0, "Comments/NextComments");
+        EngineHost.RunUntil(() => Names(0).Length == 6);
+        Assert.Equal(Enumerable.Range(0, 6).Select(i => "n" + i), Names(0));
     }
 
     [Fact]
@@ -173,6 +186,18 @@ public class NewsTests
         EngineHost.Frame(15);
         Transform[] items = list.transform.Find("Content").Cast<Transform>().ToArray();
         Assert.Equal(new[] { 400f, -400f }, new[] { ((RectTransform)items[0]).sizeDelta.y, items[1].localPosition.y });
+
+        // Entries scrolled out of view while they wait to be measured are left for their next showing.
+        int exceptions = 0;
+        Application.LogCallback count = (text, stack, type) => exceptions += type == LogType.Exception ? 1 : 0;
+        Application.logMessageReceived += count;
+        ((RectTransform)list.transform).sizeDelta = new Vector2(100, 200);
+        test.AddNews(new[] { 10, 9, 8, 7, 6 }.Select(i => JsonHelper.ToObject<NewsItemPreview>(Item(i))).ToList());
+        EngineHost.Frame();
+        list.GetComponent<ScrollRect>().verticalNormalizedPosition = 0;
+        EngineHost.Frame(15);
+        Application.logMessageReceived -= count;
+        Assert.Equal(0, exceptions);
     }
 
     // Sends the message while the last entry is out of view; its height once shown.

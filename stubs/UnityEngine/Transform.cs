@@ -35,6 +35,8 @@ namespace UnityEngine
             EngineHost.ActiveChanged(gameObject, was);
         }
 
+        public void DetachChildren() { foreach (Transform child in children.ToArray()) child.SetParent(null); }
+
         public int GetSiblingIndex() { return parentField == null ? EngineHost.roots.IndexOf(gameObject) : parentField.children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
