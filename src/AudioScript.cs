@@ -56,7 +56,9 @@ public class AudioScript : MonoBehaviour {
     }
 
     void OnDestroy() {
-        Instance = null;
+        if (Instance == this) {
+            Instance = null;
+        }
     }
 
     /// <summary>

@@ -101,7 +101,9 @@ public class FpsController : MonoBehaviour {
     }
 
     void OnDestroy() {
-        Instance = null;
+        if (Instance == this) {
+            Instance = null;
+        }
     }
 
     /// <summary>

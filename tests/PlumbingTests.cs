@@ -37,6 +37,9 @@ public class PlumbingTests
         Build.Add<AudioScript>(second, "source", Build.Add<AudioSource>(second));
         Build.Done(second);
         Assert.Same(audio, AudioScript.Instance);
+        // The scene's copy goes with the next load; the kept one stays the player.
+        SCENE.LOBBY.Load();
+        Assert.Same(audio, AudioScript.Instance);
     }
 
     [Fact]
@@ -130,6 +133,13 @@ public class PlumbingTests
 
         TestHost.Start();
         Assert.False(EngineHost.Find("FpsCanvas/Fps").activeSelf);
+        // A scene's second copy goes with the next load; the kept one stays the controller.
+        FpsController kept = FpsController.Instance;
+        GameObject second = Build.Root("FpsCanvas2");
+        Build.Add<FpsController>(Build.Go("FpsController", second), "infoTextObject", Build.Text(second, "Info").gameObject, "fpsTextObject", Build.Text(second, "Fps").gameObject);
+        Build.Done(second);
+        SCENE.LOBBY.Load();
+        Assert.Same(kept, FpsController.Instance);
     }
 
     static int Frames()
