@@ -8,7 +8,7 @@ public class PopupDebug : Popup<DebugPopupView>
 
     protected override void InitItems(DebugPopupView view)
     {
-        if (Debug.isDebugBuild)
+        if (!Debug.isDebugBuild)
         {
             ClosePopup();
         }

@@ -52,14 +52,14 @@ public class PopupsTests
     }
 
     [Fact]
-    public void DebugPopupShowsItsTextAndAddedLinesAndInADebugBuildClosesAtOnce()
+    public void DebugPopupShowsItsTextAndAddedLinesInADebugBuildAndElseClosesAtOnce()
     {
-        TestHost.Start();
+        TestHost.Start(debugBuild: true);
         new DebugPopupView { text = "first" }.addToQueue();
         EngineHost.Find("PopupManager/DebugPopup(Clone)").GetComponent<PopupDebug>().AddText("second");
         Assert.Equal("first \n second", TestHost.TextAt("PopupManager/DebugPopup(Clone)/Text"));
 
-        TestHost.Start(debugBuild: true);
+        TestHost.Start();
         new DebugPopupView { text = "first" }.addToQueue();
         EngineHost.Frame();
         Assert.Null(EngineHost.Find("PopupManager/DebugPopup(Clone)"));
@@ -147,7 +147,7 @@ public class PopupsTests
     [Fact]
     public void TwoQueuedPopupsShowOneAfterTheOther()
     {
-        TestHost.Start();
+        TestHost.Start(debugBuild: true);
         new LoginFailPopupView { error = 1000 }.addToQueue();
         new DebugPopupView { text = "next" }.addToQueue();
         EngineHost.Frame();
