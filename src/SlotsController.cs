@@ -201,7 +201,7 @@ public class SlotsController : MonoBehaviour
 
 	/// <summary>
 	/// Abandons the current spin. Clicks are unblocked, per-spin state is cleared, and currentView
-	/// is nulled so the next view is handled as a first view.
+	/// is nulled so the next view is handled as a first view; play is off until that view.
 	/// </summary>
 	private void OnConnectDead()
 	{
@@ -214,6 +214,8 @@ public class SlotsController : MonoBehaviour
 		animations = null;
 		spinning = false;
 		currentView = null;
+		// Spin needs a view, so play waits for the next one.
+		playButton.interactable = false;
 		SpinReward.text = string.Empty;
 	}
 

@@ -38,6 +38,8 @@ public class SlotsProgress : MonoBehaviour
 		Messenger<int>.AddListener(SLOT_EVENT.ANIMATE_SLOT_PROGRESS, StartAnimation, gameObject);
 		Messenger<float>.AddListener(SLOT_EVENT.SET_SLOT_PROGRESS, SetProgress, gameObject);
 		Messenger.AddListener(SLOT_EVENT.SET_SLOT_PROGRESS_GOAL, SetGoalText, gameObject);
+		// A lost link drops the spin and its view, so its progress animation ends with it.
+		Messenger.AddListener(CONNECTION_EVENT.CONNECTION_CLOSED, StopAllCoroutines, gameObject);
 		// Stored negative. Mask.offsetMax.y runs from maxHeight (empty) to 0 (full).
 		maxHeight = -Mask.rect.height;
 	}
@@ -113,12 +115,12 @@ public class SlotsProgress : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A negative value or negative maxProgress shows the stub instead of the bar. A value above
-	/// max is redrawn as max.
+	/// A negative value, or a maxProgress of zero or below (no goal), shows the stub instead of the
+	/// bar. A value above max is redrawn as max.
 	/// </summary>
 	void SetProgress(float Value)
 	{
-		if (SlotsController.currentView.maxProgress >= 0)
+		if (SlotsController.currentView.maxProgress > 0)
 		{
 			if (Value >= 0 && Value <= SlotsController.currentView.maxProgress)
 			{

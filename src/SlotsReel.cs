@@ -80,8 +80,8 @@ public class SlotsReel : MonoBehaviour
         {
             currentSector = 0;
             sectors = new SlotsSector[reel.sectors.Count];
-			// Counted only on the first fill. Each sector decrements it once, through its main
-			// sprite.
+			// Counted for each sector made, here and on a refill with more sectors. Each sector
+			// decrements it once, through its main sprite.
 			loadingSectors += reel.sectors.Count;
             for (int i = 0; i < sectors.Length; i++)
             {
@@ -111,6 +111,7 @@ public class SlotsReel : MonoBehaviour
                 {
                     if (list[i] == null)
                     {
+                        loadingSectors++;
                         list[i] = MakeSector(rectTransform, reel.sectors[i], Positions[0], available);
                     }
                 }

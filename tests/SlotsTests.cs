@@ -154,6 +154,17 @@ public class SlotsTests
         Assert.Equal("12K", Text("SpinReward"));
         Assert.True(Play().interactable);
         Assert.Equal(0, exceptions);
+        // A link lost between spins turns play off until the next view.
+        Host.Run("drop");
+        Assert.False(Play().interactable);
+
+        // A link lost during the progress animation of a spin ends the animation.
+        Host.Run("send USER_COMMAND.LOGIN_SUCCESS");
+        Host.Run("send MINI_GAMES_COMMAND.SLOT_MINI_GAME " + View(2));
+        Host.Run("click Slots/PlayButton");
+        Host.Run("drop");
+        EngineHost.Advance(2);
+        Assert.Equal(0, exceptions);
     }
 
     [Fact]
