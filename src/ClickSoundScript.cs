@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(Button))]
 public class ClickSoundScript : MonoBehaviour, IPointerClickHandler, IPointerDownHandler {
-    [SerializeField]
     private Button button { get { return GetComponent<Button>(); } }
     private bool onPointerDownBtnInteractable;
 
