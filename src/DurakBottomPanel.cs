@@ -84,9 +84,6 @@ public class DurakBottomPanel : MonoBehaviour
     Button helpThrowCardButton;
     [SerializeField]
     Button backCardButton;
-    private static UnityAction tf;
-    private static UnityAction tg;
-    private static UnityAction th;
     #region MONO
     void Awake()
     {

@@ -71,7 +71,6 @@ public class JourneySlots : MonoBehaviour {
 	Timer levelQuestTimer;
 	Coroutine levelQuestTimerCoroutine;
 
-	static UnityEngine.Events.UnityAction ui;
 	void Awake() {
 		Messenger.AddListener(CONNECTION_EVENT.CONNECTION_CLOSED, OnDisconnect, gameObject);
 		Messenger<JourneySlotsView>.AddListener(JOURNEY_COMMAND.JOURNEY_GET_SLOTS, SetItems, gameObject);

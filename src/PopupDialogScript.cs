@@ -64,8 +64,6 @@ public class PopupDialogScript : Popup<SingleDialogResponse>
     [SerializeField]
     private Sprite OfflineImg;
 
-    private static UnityEngine.Events.UnityAction wg;
-
     private void Awake()
     {   
         messages = new List<SingleDialogItemResponse>();
