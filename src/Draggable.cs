@@ -190,9 +190,8 @@ public class Draggable : MonoBehaviour, IPointerEnterHandler // required interfa
 
             Vector3 vectorNew = Vector3.zero;
             if (newEulerAngles != null && resultDist < 45) {
-                float neweDist = Quaternion.Angle(Quaternion.Euler(transform.eulerAngles), Quaternion.Euler(newEulerAngles.Value));
                 result = newEulerAngles.Value;
-                resultDist = neweDist;
+                resultDist = Quaternion.Angle(Quaternion.Euler(transform.eulerAngles), Quaternion.Euler(newEulerAngles.Value));
                 vectorNew = newEulerAngles.Value;
             }
 
@@ -214,8 +213,8 @@ public class Draggable : MonoBehaviour, IPointerEnterHandler // required interfa
     private void UpdateNewSprite() {
         if (newSprite != null) {
             // alf = elapsed * 2250 / 255, so the cross-fade finishes after about 0.11 s.
-            var xxx = (Time.time - startNewSprite) * speed * 5;
-            var alf = xxx / 255;
+            var fade = (Time.time - startNewSprite) * speed * 5;
+            var alf = fade / 255;
             image.color = Color.Lerp(Color.white, alphaCol, alf);
             newImage.color = Color.Lerp(alphaCol, Color.white, alf);
 
@@ -237,8 +236,8 @@ public class Draggable : MonoBehaviour, IPointerEnterHandler // required interfa
         if (newColor != null) {
             // t = elapsed * 450 / 255 grows toward 1, about 0.57 s. Lerping from the current
             // colour each frame makes it converge until the RGB gap is under 0.001.
-            var tempF = (Time.time - startNormalOrBadCard) * speed;
-            var alf = tempF / 255;
+            var fade = (Time.time - startNormalOrBadCard) * speed;
+            var alf = fade / 255;
 
             Vector3 col1 = new Vector3(image.color.r, image.color.g, image.color.b);
             Vector3 col2 = new Vector3(newColor.Value.r, newColor.Value.g, newColor.Value.b);

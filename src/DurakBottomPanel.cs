@@ -139,13 +139,13 @@ public class DurakBottomPanel : MonoBehaviour
         // branch below all clear all three together.
         if (startTime > 0 && endTime > 0)
         {
-            long diff = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
-            long oldDiff = endTime - startTime;
-            long newDiff = leftEndTime - diff;
+            long now = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+            long turnLength = endTime - startTime;
+            long timeLeft = leftEndTime - now;
             // Fill is the share of the whole turn still left before leftEndTime, so it can start
             // below 1. With timer 30000 and leftTimer 15000 it starts at 0.5 and reaches 0 halfway
             // through the turn.
-            float fill = (float)newDiff / oldDiff;
+            float fill = (float)timeLeft / turnLength;
             // The reminder is armed only once fill has been seen above the threshold. It fires
             // once when fill drops to or below it, then disarms, so a turn that starts already
             // under the threshold never vibrates.
@@ -168,7 +168,7 @@ public class DurakBottomPanel : MonoBehaviour
             SetProgress(fill);
             // The timer stops at endTime, not leftEndTime, so between the two fill goes negative
             // and the slider holds it at its minimum.
-            if (diff >= endTime)
+            if (now >= endTime)
             {
                 startTime = 0;
                 endTime = 0;
@@ -508,18 +508,18 @@ public class DurakBottomPanel : MonoBehaviour
         {
             Debug.Log("Deal cards");
         }
-        string text1;
+        string fallbackText;
         if (!DurakController.instance.startGame && DurakController.instance.CurrentGameState != GAME_STATE.DEAL_CARDS)
         {
-            text1 = "ЖДЕМ ИГРОКОВ";
+            fallbackText = "ЖДЕМ ИГРОКОВ";
         }
         else if (DurakController.instance.CurrentGameState == GAME_STATE.DEAL_CARDS)
         {
-            text1 = "РАЗДАЧА КАРТ";
+            fallbackText = "РАЗДАЧА КАРТ";
         }
         else
         {
-            text1 = "ХОД СОПЕРНИКА";
+            fallbackText = "ХОД СОПЕРНИКА";
         }
         // The finished flag is cleared as soon as a started game shows cards in the player's hand
         // again.
@@ -531,7 +531,7 @@ public class DurakBottomPanel : MonoBehaviour
         // has not finished. Otherwise it only clears the flags for the current phase.
         if (!waitConfirmFromUsers && !waitMyConfirm && !isMyEmptyCardReached)
         {
-            SetNewText(text1);
+            SetNewText(fallbackText);
         }
         else
         {

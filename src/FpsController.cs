@@ -111,7 +111,7 @@ public class FpsController : MonoBehaviour {
     /// truncated, e.g. 1920x1080, 1280x720, 853x480.
     /// </summary>
     void SetResolutions() {
-        Resolution baseReolution = Screen.currentResolution;
+        Resolution baseResolution = Screen.currentResolution;
         resolutions = new Resolution[countResolutions];
         for (int i = 0; i < countResolutions; ++i) {
             Resolution currentRes = new Resolution();
@@ -119,8 +119,8 @@ public class FpsController : MonoBehaviour {
                 currentRes.height = (int)(resolutions[i - 1].height / 1.5f);
                 currentRes.width = (int)(resolutions[i - 1].width / 1.5f);
             } else {
-                currentRes.height = baseReolution.height;
-                currentRes.width = baseReolution.width;
+                currentRes.height = baseResolution.height;
+                currentRes.width = baseResolution.width;
             }
             resolutions[i] = currentRes;
         }

@@ -119,16 +119,16 @@ public class NewsCommentsScript : MonoBehaviour
         int previewCount = comments.Count;
         if (previewCount > 1)
         {
-            int commentIndex1 = comments[0].commentIndex;
+            int firstId = comments[0].commentIndex;
             newestCommentId = comments[comments.Count - 1].commentIndex;
-            if (commentIndex1 > newestCommentId)
+            if (firstId > newestCommentId)
             {
                 oldestCommentId = newestCommentId;
-                newestCommentId = commentIndex1;
+                newestCommentId = firstId;
             }
             else
             {
-                oldestCommentId = commentIndex1;
+                oldestCommentId = firstId;
             }
         }
         else if (previewCount == 1)
@@ -477,16 +477,16 @@ public class NewsCommentsScript : MonoBehaviour
         }
         if (collapsedCount >= size && to - 1 == initialCommentResponse.collapsedComments[collapsedCount - 1].commentIndex)
         {
-            NewsCommentsItemResponse ncir = new NewsCommentsItemResponse(initialCommentResponse.commentsCount, this.newsId);
+            NewsCommentsItemResponse batch = new NewsCommentsItemResponse(initialCommentResponse.commentsCount, this.newsId);
             int start = collapsedCount - size;
             for (int i = start; i < collapsedCount; i++)
             {
-                ncir.comments.Add(initialCommentResponse.collapsedComments[start]);
+                batch.comments.Add(initialCommentResponse.collapsedComments[start]);
                 initialCommentResponse.collapsedComments.RemoveAt(start);
             }
 
             initialCommentResponse.collapsedComments = null;
-            RefreshComments(ncir);
+            RefreshComments(batch);
             Messenger<int>.Broadcast((Enum)PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
         }
         else
@@ -545,8 +545,8 @@ public class NewsCommentsScript : MonoBehaviour
     /// </summary>
     private void ClearContainer()
     {
-        int cc = container.childCount;
-        for (int i = 0; i < cc; i++)
+        int childCount = container.childCount;
+        for (int i = 0; i < childCount; i++)
         {
             Destroy(container.GetChild(i).gameObject);
         }

@@ -208,10 +208,10 @@ public class NewsScrollTest : MonoBehaviour
 				// then simply request a changement of its size and an update on the layout.
 				// If that succeeds, return true to indicate to the client that it should keep the new generated size
 				// and remember it (put it in the data model so that it's not from zero if the item scrolls off of the viewport and then comes back again)
-				float giveUp = RequestChangeItemSizeAndUpdateLayout(vh, newSize, false);
+				float resolvedSize = RequestChangeItemSizeAndUpdateLayout(vh, newSize, false);
 				// -1 is taken as the adapter refusing the change. Only an accepted size is stored,
 				// so the item keeps it after scrolling out and back in.
-				if (giveUp != -1f)
+				if (resolvedSize != -1f)
 				{
 					_Params.data[vh.itemIndex].estimatedSize = newSize;
 					return true;

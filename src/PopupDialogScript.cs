@@ -185,8 +185,8 @@ public class PopupDialogScript : Popup<SingleDialogResponse>
         // its action closes the popup.
         if (response.message.Length == 0 && response.isMyMsg)
         {
-            var scrollView = new ChooseDialogWithActionView("Сообщение", "Невозможно отправить сообщение. \n Попробуйте написать игроку позже.", DialogErrorAction);
-            scrollView.addToQueue();
+            var errorDialog = new ChooseDialogWithActionView("Сообщение", "Невозможно отправить сообщение. \n Попробуйте написать игроку позже.", DialogErrorAction);
+            errorDialog.addToQueue();
         }
         else
         {
@@ -228,20 +228,20 @@ public class PopupDialogScript : Popup<SingleDialogResponse>
         StartCoroutine(MoveDialogToBottom());
     }
 
-    private GameObject InstantiateDialogItem(SingleDialogItemResponse dialogItems, bool isMyDialog)
+    private GameObject InstantiateDialogItem(SingleDialogItemResponse dialogItem, bool isMyDialog)
     {
         GameObject prefab = isMyDialog ? myMsgItemPrefab : notMyMsgItemPrefab;
 
-        var push = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var messageGO = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
 
-        Transform pushTransform = push.transform;
-        pushTransform.SetParent(containerGO.transform);
-        pushTransform.localScale = Vector3.one;
-        pushTransform.localPosition = Vector3.zero;
+        Transform messageTransform = messageGO.transform;
+        messageTransform.SetParent(containerGO.transform);
+        messageTransform.localScale = Vector3.one;
+        messageTransform.localPosition = Vector3.zero;
 
-        push.GetComponentInChildren<DialogElementScript>().InitItems(dialogItems);
+        messageGO.GetComponentInChildren<DialogElementScript>().InitItems(dialogItem);
 
-        return push;
+        return messageGO;
     }
 
     public void OnEditMessageText(string value)

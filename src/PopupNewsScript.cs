@@ -138,22 +138,22 @@ public class PopupNewsScript : Popup<NewsResponse>
         return newsItem;
     }
 
-    private void AddNewsToDict(NewsScrollItemModel newsScript)
+    private void AddNewsToDict(NewsScrollItemModel newsModel)
     {
         // A repeated id replaces the earlier entry, so events reach the most recently created
         // model.
-        if (newsById.ContainsKey(newsScript.newsId))
-            newsById.Remove(newsScript.newsId);
+        if (newsById.ContainsKey(newsModel.newsId))
+            newsById.Remove(newsModel.newsId);
 
-        newsById.Add(newsScript.newsId, newsScript);
+        newsById.Add(newsModel.newsId, newsModel);
     }
 
     private void RefreshNewsComments(NewsCommentsItemResponse response)
     {
         if (newsById.ContainsKey(response.newsId))
         {
-            var newsScript = newsById[response.newsId];
-            newsScroll.RefreshComments(newsScript, response);
+            var newsModel = newsById[response.newsId];
+            newsScroll.RefreshComments(newsModel, response);
         }
     }
 
@@ -161,8 +161,8 @@ public class PopupNewsScript : Popup<NewsResponse>
     {
         if (newsById.ContainsKey(newsId))
         {
-            var newsScript = newsById[newsId];
-            newsScroll.RefreshNewsSize(newsScript);
+            var newsModel = newsById[newsId];
+            newsScroll.RefreshNewsSize(newsModel);
         }
     }
 
@@ -170,8 +170,8 @@ public class PopupNewsScript : Popup<NewsResponse>
     {
         if (newsById.ContainsKey(response.newsId))
         {
-            var newsScript = newsById[response.newsId];
-            newsScroll.RefreshInterview(newsScript, response);
+            var newsModel = newsById[response.newsId];
+            newsScroll.RefreshInterview(newsModel, response);
         }
     }
 

@@ -62,8 +62,8 @@ public class TipsManagerScipt : MonoBehaviour {
             }
         }
         bundlesLeft = listBundle.Count;
-        foreach (KeyValuePair<string, List<string>> bunles in listBundle) {
-            DurakAssetBundleManager.Instance.GetFromAssetBundle<Sprite>(bunles.Key, bunles.Value.ToArray(), this.TipsLoaded);
+        foreach (KeyValuePair<string, List<string>> bundle in listBundle) {
+            DurakAssetBundleManager.Instance.GetFromAssetBundle<Sprite>(bundle.Key, bundle.Value.ToArray(), this.TipsLoaded);
         }
     }
 
