@@ -189,7 +189,7 @@ public class JourneySlots : MonoBehaviour {
 			if(view.levelQuestTimeLeft <= 0) {
 				// The "%" in the format multiplies by 100. For example, 30 of 120 shows as "25.00
 				// %".
-				LevelQuestTimerText.text = ((float)view.levelQuestCurrentProgress / (float)view.levelQuestMaxProgress).ToString("##0.00 %");
+				LevelQuestTimerText.text = ((float)view.levelQuestCurrentProgress / view.levelQuestMaxProgress).ToString("##0.00 %");
 			}
 			float animTime = 0.55f;
 

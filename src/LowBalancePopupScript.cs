@@ -174,7 +174,7 @@ public class LowBalancePopupScript : Popup<LowBalanceView>
     GameObject InstantiatePrefab(GameObject prefab)
     {
         // Every instance, delimiters included, is recorded so that ClearContainer can destroy it.
-        GameObject go = Instantiate(prefab, container) as GameObject;
+        GameObject go = Instantiate(prefab, container);
         instantiatedOfferGOs.Add(go);
         return go;
     }

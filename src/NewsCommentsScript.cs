@@ -285,7 +285,7 @@ public class NewsCommentsScript : MonoBehaviour
 
         HideCollapseButton();
         InitNextCommentsButton();
-        Messenger<int>.Broadcast((Enum)PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
+        Messenger<int>.Broadcast(PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ public class NewsCommentsScript : MonoBehaviour
         }
         InitCollapseButton();
         newCommentsButtonGO.SetActive(false);
-        Messenger<int>.Broadcast((Enum)PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
+        Messenger<int>.Broadcast(PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
     }
 
     /// <summary>
@@ -487,7 +487,7 @@ public class NewsCommentsScript : MonoBehaviour
 
             initialCommentResponse.collapsedComments = null;
             RefreshComments(batch);
-            Messenger<int>.Broadcast((Enum)PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
+            Messenger<int>.Broadcast(PopupNewsScript.NEWS_EVENT.NEWS_SIZE_UPDATE, newsId);
         }
         else
         {

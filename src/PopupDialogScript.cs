@@ -232,7 +232,7 @@ public class PopupDialogScript : Popup<SingleDialogResponse>
     {
         GameObject prefab = isMyDialog ? myMsgItemPrefab : notMyMsgItemPrefab;
 
-        var messageGO = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var messageGO = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
         Transform messageTransform = messageGO.transform;
         messageTransform.SetParent(containerGO.transform);

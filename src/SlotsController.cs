@@ -105,7 +105,7 @@ public class SlotsController : MonoBehaviour
 		}
 		currentView = view;
 		Messenger.Broadcast(SLOT_EVENT.SET_SLOT_PROGRESS_GOAL);	
-        Messenger<float>.Broadcast(SLOT_EVENT.SET_SLOT_PROGRESS, (float)view.currentProgress);
+        Messenger<float>.Broadcast(SLOT_EVENT.SET_SLOT_PROGRESS, view.currentProgress);
 
         // Event suffix i must match SlotsReel.reelId, so reel i receives view.reels[i].
         for (int i = 0; i < view.reels.Count; i++)
@@ -278,7 +278,7 @@ public class SlotsController : MonoBehaviour
 		AudioScript.Instance.Play(SlotsAudio.Instance.SlotsSpinStart);
         for (int i = 0; i < currentView.reels.Count; i++)
         {
-            Messenger<float>.Broadcast(EnumExtensions.GetEvent(SLOT_EVENT.SLOT_REEL_START_SPINNING_) + i, (float)i);
+            Messenger<float>.Broadcast(EnumExtensions.GetEvent(SLOT_EVENT.SLOT_REEL_START_SPINNING_) + i, i);
         }
         MiniGamesBuffer.SpinSlot();
     }

@@ -234,7 +234,7 @@ public class SlotsReel : MonoBehaviour
     {
         // spinSpeed is in reel heights per second. With 3 and a 300-tall reel, that is 900 units
         // per second.
-        return (float)SlotsController.currentView.spinSpeed * rectTransform.rect.height;
+        return SlotsController.currentView.spinSpeed * rectTransform.rect.height;
     }
 
     /// <summary>
