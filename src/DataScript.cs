@@ -132,14 +132,13 @@ public class DataScript {
 
         // Overwrites the whole settings record, so every flag must be passed, not only the changed
         // one. AudioListener.volume is not updated here.
-        string jsonData = GetString(DataScript.Keys.SETTINGS);
         GameSettingsData gameSettings = new GameSettingsData(
             soundEnabled,
             notificationsEnabled,
             suitOrderSuit,
             trumpsOnRight,
             helpForIdiotEnabled);
-        jsonData = JsonUtility.ToJson(gameSettings);
+        string jsonData = JsonUtility.ToJson(gameSettings);
         DataScript.SaveString(DataScript.Keys.SETTINGS, jsonData);
     }
 

@@ -84,7 +84,6 @@ public class NewsCommentSorter
         // this check.
         if (initialComments.newComments != null)
         {
-            int newCommentsCounter = initialComments.newComments.Count;
             if (firstInNewBatch - 1 == newCommentsLastId)
             {
                 if (isAscending)

@@ -243,10 +243,9 @@ public class NewsCommentsScript : MonoBehaviour
     private GameObject InstantiatePrefab(GameObject prefab)
     {
         GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
-        Transform goT = go.transform;
         go.transform.SetParent(container);
-        goT.localScale    = Vector3.one;
-        goT.localPosition = Vector3.zero;
+        go.transform.localScale    = Vector3.one;
+        go.transform.localPosition = Vector3.zero;
         return go;
     }
 

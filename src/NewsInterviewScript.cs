@@ -75,14 +75,13 @@ public class NewsInterviewScript : MonoBehaviour
     private GameObject InstantiatePrefab(GameObject prefab)
     {
         GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
-        Transform goT = go.transform;
         if (this.container == null)
         {
             Debug.LogWarning("container is null!");
         }
         go.transform.SetParent(this.container);
-        goT.localScale = Vector3.one;
-        goT.localPosition = Vector3.zero;
+        go.transform.localScale = Vector3.one;
+        go.transform.localPosition = Vector3.zero;
         return go;
     }
 

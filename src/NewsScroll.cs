@@ -261,7 +261,7 @@ public class NewsScroll : MonoBehaviour, IEndDragHandler
         {
             vh.ContentFitPending = true;
             yield return new WaitForEndOfFrame();
-            float newSize = RequestChangeItemSizeAndUpdateLayout(vh, vh.root.rect.height, contentPanelEndEdgeStationary: false);
+            RequestChangeItemSizeAndUpdateLayout(vh, vh.root.rect.height, contentPanelEndEdgeStationary: false);
             this._Params.data[vh.itemIndex].estimatedSize = vh.root.rect.height;
             this._Params.data[vh.itemIndex].lastSize      = this._Params.data[vh.itemIndex].estimatedSize;
             vh.ContentFitPending = false;

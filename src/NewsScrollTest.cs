@@ -86,7 +86,6 @@ public class NewsScrollTest : MonoBehaviour
 			{
                 var model = newModels[i];
 
-                NewsScrollItemViewHolder vh = new NewsScrollItemViewHolder();
                 Rect prefabRect = adapterParams.newsItemPrefab.rect;
                 if (model.estimatedSize == -1f) model.estimatedSize = prefabRect.height;
 			}

@@ -82,8 +82,8 @@ public class PopupNewsScript : Popup<NewsResponse>
     }
     private void InitButtons()
     {
-        parentBtn.onClick.AddListener(() => {ClosePopup();}); ;
-        closeBtn.onClick.AddListener(() => {ClosePopup();}); ;
+        parentBtn.onClick.AddListener(() => {ClosePopup();});
+        closeBtn.onClick.AddListener(() => {ClosePopup();});
     }
 
     public void ReadyToShow(Action readyToShow = null)

@@ -126,8 +126,7 @@ public class SlotsProgress : MonoBehaviour
 			{
 				SetStubEnabled(false);
 				// Mask height 200, max 10 and value 4 give -200 * 0.6 = -120.
-				Vector2 temp = new Vector3(Mask.offsetMax.x, maxHeight * (1 - Value * 1.0f / SlotsController.currentView.maxProgress * 1.0f));
-				Mask.offsetMax = temp;
+				Mask.offsetMax = new Vector2(Mask.offsetMax.x, maxHeight * (1 - Value / SlotsController.currentView.maxProgress));
 				// Truncates to int, so fractional animation steps are stored rounded down.
 				SlotsController.currentView.currentProgress = (int)Value;
 				SetGoalText();
