@@ -201,7 +201,7 @@ public class DurakBottomPanel : MonoBehaviour
         // cleared.
         if (currentAction != USER_ACTION.CONFIRM)
         {
-            progressText.color = new Color(1f, 1f, 1f, 1f);
+            progressText.color = Color.white;
             startTime = 0;
             endTime = 0;
             leftEndTime = 0;

@@ -36,7 +36,7 @@ public class JourneySlotsChain : MonoBehaviour {
 		nextImage.sprite = null;
 		nextImage.enabled = false;
 		currentImage.enabled = Count > 0;
-		currentImage.color = new Color(1,1,1,1); 
+		currentImage.color = Color.white;
 	}
 
 	System.Collections.IEnumerator SetSpriteAnim()

@@ -44,8 +44,8 @@ public class JourneySlotsPlayButton : MonoBehaviour, IPointerDownHandler, IPoint
 	/// Resets the tint and press state so a reopened screen does not carry on spinning.
 	/// </summary>
 	void OnEnable() {
-		basicImage.color = new Color(1f, 1f, 1f, 1f);
-		freeSpinsImage.color = new Color(1f, 1f, 1f, 1f);
+		basicImage.color = Color.white;
+		freeSpinsImage.color = Color.white;
 		pressed = false;
 		released = false;
 	}
@@ -71,7 +71,7 @@ public class JourneySlotsPlayButton : MonoBehaviour, IPointerDownHandler, IPoint
 		released = true;
 		// After a hold past 1 s the checker has ended, so the release ends the hold here.
 		if(checkButton == null) {
-			targetGraphic.color = new Color(1f, 1f, 1f, 1f);
+			targetGraphic.color = Color.white;
 			pressed = false;
 		}
 	}
@@ -126,7 +126,7 @@ public class JourneySlotsPlayButton : MonoBehaviour, IPointerDownHandler, IPoint
 			yield return null;
 			time += Time.deltaTime;
 			if(released) {
-				targetGraphic.color = new Color(1f, 1f, 1f, 1f);
+				targetGraphic.color = Color.white;
 				pressed = false;
 			}
 		}

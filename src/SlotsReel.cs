@@ -282,7 +282,7 @@ public class SlotsReel : MonoBehaviour
         sector.componentSprite.SetAction (OnSpriteLoaded);
         SpritesManager.Instance.GetSprite(url, sector.componentSprite);
         SpritesManager.Instance.GetSprite(url, sector.backComponentSprite);
-        sector.rectTransform.localScale = new Vector3(1, 1, 1);//local scale for keep them in right condition
+        sector.rectTransform.localScale = Vector3.one;//local scale for keep them in right condition
         sector.rectTransform.localPosition = position;
         return sector;
     }
